@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace PhotoEraser.Mac
+{
+    [Register("PERHomeScreenController")]
+    partial class PERHomeScreenController
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}
