@@ -1,7 +1,6 @@
 using System;
 using AppKit;
 using Foundation;
-using PhotoEraser.Shared;
 using CoreGraphics;
 
 namespace PhotoEraser.Mac
@@ -28,7 +27,7 @@ namespace PhotoEraser.Mac
 
             // SolneVo starts with menus disabled and no main window; every other brand opens the
             // window now through splashDidEnd.
-            if (PERConstants.sharedObject().brand == Brand.SolneVo)
+            if (PERConstants.sharedObject().brand == PERConstants.Brand.FOTOPHIRE)
                 disableMenu();
             else
                 splashDidEnd();
@@ -49,7 +48,7 @@ namespace PhotoEraser.Mac
             subMenuButtonBringAllToFront.Title = "LE2-aR-0XJ.title".ForKey();
 
             // Activate and update titles are only set for EraserM.
-            if (PERConstants.sharedObject().brand == Brand.EraserM)
+            if (PERConstants.sharedObject().brand == PERConstants.Brand.PHOTOERASER)
             {
                 menuButtonActivate.Title    = "Command_ActivateFullVersionText".ForKey();
                 menuButtonUpdate.Title      = "Check for Updates...".ForKey();
@@ -139,11 +138,11 @@ namespace PhotoEraser.Mac
             // other result quits.
             switch (mainWindowController.Window.ShouldSaveModifiedImage())
             {
-                case MainWindow.ShouldSaveResult.Cancel:
-                case MainWindow.ShouldSaveResult.No:                    // Revert(close), then Close.
+                case MainWindow.ShouldSaveResult.CanceledSave:
+                case MainWindow.ShouldSaveResult.NoNeedToSave:                    // Revert(close), then Close.
                     return NSApplicationTerminateReply.Now;
-                case MainWindow.ShouldSaveResult.Yes:
-                case MainWindow.ShouldSaveResult.Error:                 // Back to Editor.
+                case MainWindow.ShouldSaveResult.SuccefullySaved:
+                case MainWindow.ShouldSaveResult.FailedToSave:                 // Back to Editor.
                     return NSApplicationTerminateReply.Cancel;
                 default:
                     break;
@@ -156,7 +155,7 @@ namespace PhotoEraser.Mac
         {
             // EraserM refreshes its activation state on every activation and hides the Activate
             // item once activated.
-            if (PERConstants.sharedObject().brand == Brand.EraserM)
+            if (PERConstants.sharedObject().brand == PERConstants.Brand.PHOTOERASER)
             {
                 ActivationHelper.sharedObject().didBecomeActive();
                 if (ActivationHelper.sharedObject().isActivated)
@@ -318,13 +317,13 @@ namespace PhotoEraser.Mac
         void activateAction(NSObject sender)
         {
             // Activate and update do nothing unless the brand is EraserM.
-            if (PERConstants.sharedObject().brand == Brand.EraserM)
+            if (PERConstants.sharedObject().brand == PERConstants.Brand.PHOTOERASER)
                 ActivationHelper.sharedObject().requestActivation();
         }
         [Action("updateAction:")]
         void updateAction(NSObject sender)
         {
-            if (PERConstants.sharedObject().brand == Brand.EraserM)
+            if (PERConstants.sharedObject().brand == PERConstants.Brand.PHOTOERASER)
                 ActivationHelper.sharedObject().updateEraserM();
         }
         [Action("menuButtonSaveAction:")]

@@ -2,9 +2,7 @@ using System;
 using CoreGraphics;
 using Foundation;
 using AppKit;
-using Quartz;
 using ImageIO;
-using Telranix.PhotoEraser.Localization;
 using PhotoEditor.Shared;
 using System.IO;
 

@@ -69,7 +69,7 @@ namespace PhotoEraser.Mac
 					// with 5 images, index 4 becomes 0.
 					if (pressedKeyCode == 0x7C) { //right arrow
 						imageIndex += 1;
-						if (imageIndex > fileArray.Count -1){
+						if (imageIndex > (int)fileArray.Count -1){
 							imageIndex = 0;
 						}
 						var modal = fileArray.GetItem<FileBrowserModel> ((nuint)imageIndex);

@@ -3,6 +3,7 @@ using System.Linq;
 using AppKit;
 using Foundation;
 using CoreGraphics;
+using DisplayingImageLib;
 namespace PhotoEraser.Mac {
     [Register("ImageDrawingView")]
     public class ImageDrawingView : NSView {
@@ -101,7 +102,7 @@ namespace PhotoEraser.Mac {
                     t.Translate((nfloat) Bounds.GetMidX(), (nfloat) Bounds.GetMidY());
                     t.RotateByDegrees(-Angle);
                   
-                    t.Translate((nfloat) -Bounds.GetMidX(), (nfloat) -Bounds.GetMidY());
+                    t.Translate((nfloat) (-Bounds.GetMidX()), (nfloat) (-Bounds.GetMidY()));
                     t.Concat();
                     Image.Draw(zoomedTransformatedRect);
                     // Restores the state saved above so the concatenated transform does not leak

@@ -4,7 +4,6 @@ using Foundation;
 using AppKit;
 using CoreGraphics;
 using System.IO;
-using CoreImage;
 using ImageIO;
 using MobileCoreServices;
 

@@ -11,7 +11,7 @@ namespace PhotoEraser.Mac
 		/// Returns the main bundle's localized text for the key; the key doubles as the lookup for
 		/// header titles compared elsewhere.
 		/// </summary>
-		public static String ForKey(string translateKey)
+		public static String ForKey(this string translateKey)
 		{
 			return NSBundle.MainBundle.LocalizedString(translateKey, null);
 		}

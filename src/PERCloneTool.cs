@@ -7,7 +7,6 @@ using PhotoEditor.Shared;
 using SolneVo.Imaging;
 using SolneVo.Imaging.ContentAware;
 using SolneVo.Imaging.Utils;
-using SharedTools.Shared;
 using SharedTools.Mac;
 
 namespace PhotoEraser.Mac

@@ -46,7 +46,7 @@ public class ProgressView : NSView
         Layer.BackgroundColor = NSColor.FromWhite((nfloat)1.0, (nfloat)0.5).CGColor;
         _progressLayer = new CALayer();
 
-        if (PERConstants.sharedObject().brand == EBrand.WS)
+        if (PERConstants.sharedObject().brand == PERConstants.Brand.WS)
         {
             _progressLayer.BackgroundColor = NSColor.FromRgba((nfloat)0.96862745f, (nfloat)0.5882353f, (nfloat)0.11764706f, (nfloat)1.0f).CGColor;
         }

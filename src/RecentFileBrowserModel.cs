@@ -2,7 +2,6 @@ using System;
 using Foundation;
 using AppKit;
 using CoreGraphics;
-using SolneVo.Imaging.Core;
 
 using PhotoEditor.Shared;
 using System.IO;
