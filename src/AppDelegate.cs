@@ -25,10 +25,13 @@ namespace PhotoEraser.Mac
 
             PreviewHelper.sharedInstance();
 
-            // SolneVo starts with menus disabled and no main window; every other brand opens the
-            // window now through splashDidEnd.
+            // SolneVo starts with menus disabled and shows the splash, which opens the window
+            // through splashDidEnd; every other brand opens the window now.
             if (PERConstants.sharedObject().brand == PERConstants.Brand.FOTOPHIRE)
+            {
                 disableMenu();
+                new PERSplashWindowController().ShowWindow(this);
+            }
             else
                 splashDidEnd();
 

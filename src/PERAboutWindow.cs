@@ -1,7 +1,6 @@
 using System;
 using Foundation;
 using AppKit;
-using Telranix.PhotoEraser.Localization;
 using CoreAnimation;
 using CoreGraphics;
 
@@ -95,6 +94,8 @@ namespace PhotoEraser.Mac
         {
 
             closeButton.Activated += CloseButton_Activated;
+            linkButton.Activated += linkButton_Activated;
+            privacyLinkButton.Activated += privacyLinkButton_Activated;
             closeButton.Image = new NSImage("images/x-normal.png");
 
             // This window owns the tracking area, so MouseEntered and MouseExited arrive here. The

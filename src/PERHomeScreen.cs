@@ -88,6 +88,14 @@ namespace PhotoEraser.Mac
             didBecomeActive);
             WantsLayer = true;
             Layer.BackgroundColor = PERConstants.sharedObject().HOME_SCREEN_BACKGROUND_COLOR.CGColor;
+
+            // The hover highlights of the Open, Recent Files and Help buttons come through these.
+            openBtnTrackingArea = new NSTrackingArea(openBtn.Bounds, NSTrackingAreaOptions.MouseEnteredAndExited | NSTrackingAreaOptions.ActiveAlways, this, null);
+            openBtn.AddTrackingArea(openBtnTrackingArea);
+            recentFileBtnTrackingArea = new NSTrackingArea(recentFileBtn.Bounds, NSTrackingAreaOptions.MouseEnteredAndExited | NSTrackingAreaOptions.ActiveAlways, this, null);
+            recentFileBtn.AddTrackingArea(recentFileBtnTrackingArea);
+            helpBtnTrackingArea = new NSTrackingArea(helpBtn.Bounds, NSTrackingAreaOptions.MouseEnteredAndExited | NSTrackingAreaOptions.ActiveAlways, this, null);
+            helpBtn.AddTrackingArea(helpBtnTrackingArea);
         }
 
         /// <summary>
