@@ -169,6 +169,7 @@ namespace PhotoEraser.Mac {
 			_bottomPanelView.Hidden=true;
 			_bottomBarView.Hidden=true;
 			_rightPanelView.Hidden=true;
+			Toolbar.Visible = true;
 
 			// Tells observers to hide the menu buttons on the editor screen. loadHomeScreenView
 			// posts true to show them again.
@@ -189,7 +190,7 @@ namespace PhotoEraser.Mac {
 			_mainContentView.Hidden=true;
 			_homeScreenContentView.Hidden=false;
 
-			// The toolbar is hidden on the home screen only. Nothing here shows it again.
+			// The toolbar is hidden on the home screen only; loadMainWindowContent shows it again.
 			Toolbar.Visible = false;
 		}
 		#endregion
@@ -311,6 +312,7 @@ namespace PhotoEraser.Mac {
 
 		void setupRightPanel() {
 			addRightPanelView();
+			addRightPanelHideShowButton();
 		}
 
 		void addRightPanelHideShowButton()
@@ -365,6 +367,7 @@ namespace PhotoEraser.Mac {
 		void setupFileBrowserPanel()
 		{
 			addBottomPanel();
+			addBottomPanelHideShowButton();
 		}
 		void addBottomPanelHideShowButton()
 		{
@@ -397,6 +400,9 @@ namespace PhotoEraser.Mac {
 			CGRect windowFrame=this._mainContentView.Frame;
 			_bottomPanelViewController=new FileBrowserViewController();
 			this._bottomPanelView=this._bottomPanelViewController.View;
+			// HideShowBottomPanel collapses the panel by setting this constant to 0.
+			this._bottomPanelHeightConstraint = NSLayoutConstraint.Create(this._bottomPanelView, NSLayoutAttribute.Height, NSLayoutRelation.Equal, null, 0, (float)0, (float)PERConstants.sharedObject().BOTTOM_PANEL_HEIGHT);
+			this._bottomPanelView.AddConstraint(this._bottomPanelHeightConstraint);
 		}
 
 		void setupZoomControlPanel() {
@@ -434,7 +440,7 @@ namespace PhotoEraser.Mac {
 		void registerObservers() {
 			NSNotificationCenter.DefaultCenter.AddObserver(new NSString(PERUndoRedoController.kUpdateUndoRedoBtnStateNotification),
 				updateUndoRedoButtonState);
-			NSNotificationCenter.DefaultCenter.AddObserver(new NSString(PERSelectEraseSubViewController.kEraseNowNotification),
+			NSNotificationCenter.DefaultCenter.AddObserver(new NSString(PERSelectEraseSubpanelViewController.kEraseNowNotification),
 				EraseImage);
 			NSNotificationCenter.DefaultCenter.AddObserver(new NSString(PERBottomBarView.kHideShowRightPanelNotification),
 				HideShowRightPanel);
@@ -458,6 +464,8 @@ namespace PhotoEraser.Mac {
 		}
 		void hideShowRightPanel(object sender,EventArgs e)
 		{
+			// A button state of On means the panel is shown.
+			this.HideShowRightPanel(_rightPanelHideShowButton.Cell.State != NSCellStateValue.On);
 		}
 
 		void hideShowBottomPanel(object sender,EventArgs e)
@@ -940,7 +948,16 @@ namespace PhotoEraser.Mac {
 
 
 		#region Content Helper Methods
+		/// <summary>
+		/// One item per recent path, newest first, each opening its file.
+		/// </summary>
 		public void updateOpenRecentFileSubMenu(NSMutableArray recentFilePathsArray) {
+			openRecentFilesSubMenu.RemoveAllItems();
+			foreach (NSString path in recentFilePathsArray) {
+				var item = new NSMenuItem(path);
+				item.Activated += (sender, e) => SetSelectedImage(NSUrl.FromFilename(path));
+				openRecentFilesSubMenu.AddItem(item);
+			}
 		}
 		#endregion
 
