@@ -326,6 +326,37 @@ namespace PhotoEraser.Mac
             DoneActivated(this, EventArgs.Empty);
         }
 
+		static PERCropSubpanelViewController _sharedObject;
+
+		/// <summary>
+		/// The panel of the canvas's crop tool: the format and orientation go to the tool and the
+		/// crop button crops.
+		/// </summary>
+		public static PERCropSubpanelViewController sharedObject ()
+		{
+			if (_sharedObject == null) {
+				_sharedObject = new PERCropSubpanelViewController ();
+				var canvas = PERImageDrawingView.sharedObject ();
+				_sharedObject.FormatChanged += (sender, format) => canvas.CropTool.Format = format;
+				_sharedObject.OrientationChanged += (sender, orientation) => canvas.CropTool.Orientation = orientation;
+				_sharedObject.DoneActivated += (sender, e) => canvas.Crop ();
+			}
+			return _sharedObject;
+		}
+
+		public void SetFrame (CoreGraphics.CGRect frame)
+		{
+			View.Frame = frame;
+		}
+
+		/// <summary>
+		/// Takes away the crop rectangle.
+		/// </summary>
+		public void Reset ()
+		{
+			PERImageDrawingView.sharedObject ().CropTool.Reset ();
+		}
+
 		public new PERCropSubpanelView View{
 			get{
 				return (PERCropSubpanelView)base.View;

@@ -47,7 +47,7 @@ namespace PhotoEraser.Mac
 		/// </summary>
 		void registerObserver()
 		{
-			NSNotificationCenter.DefaultCenter.AddObserver(new NSString(PERSelectEraseSubViewController.kUpdateSelectEraseSubviewNotification), UpdateOutlineView);
+			NSNotificationCenter.DefaultCenter.AddObserver(new NSString(PERSelectEraseSubpanelViewController.kUpdateSelectEraseSubviewNotification), UpdateOutlineView);
 		}
 
 
@@ -114,7 +114,7 @@ namespace PhotoEraser.Mac
 
 			PERRightPanelOutlineView.ReloadData();
 
-			PERCropSubViewController.sharedObject().Reset();
+			PERCropSubpanelViewController.sharedObject().Reset();
 		}
 
 		/// <summary>
@@ -148,7 +148,7 @@ namespace PhotoEraser.Mac
 
 			PERRightPanelOutlineView.ReloadData();
 
-			PERCropSubViewController.sharedObject().Reset();
+			PERCropSubpanelViewController.sharedObject().Reset();
 		}
 
 		/// <summary>
@@ -212,13 +212,13 @@ namespace PhotoEraser.Mac
 					switch (subview)
 					{
 						case "CROP":
-							var cropview = PERCropSubViewController.sharedObject();
+							var cropview = PERCropSubpanelViewController.sharedObject();
 							cropview.SetFrame(new CGRect(0, 0, PERConstants.sharedObject().RIGHT_PANEL_WIDTH, cropSubviewHeight));
 							viewForHeader = cropview.View;
 							PERImageDrawingView.sharedObject().SelectedTool = PERImageDrawingView.sharedObject().CropTool;
 							break;
 						case "SELECT & ERASE":
-							var selectview = PERSelectEraseSubViewController.sharedObject();
+							var selectview = PERSelectEraseSubpanelViewController.sharedObject();
 							selectview.SetFrame(new CGRect(0, 0, PERConstants.sharedObject().RIGHT_PANEL_WIDTH, selectErraseSubviewHeight));
 							viewForHeader = selectview.View;
 							PERImageDrawingView.sharedObject().SelectedTool = PERImageDrawingView.sharedObject().SelectAndEraseTool;
@@ -380,7 +380,7 @@ namespace PhotoEraser.Mac
 							height = cropSubviewHeight;
 							break;
 						case "SELECT & ERASE":
-							height = PERSelectEraseSubViewController.CurrentViewHeight;
+							height = PERSelectEraseSubpanelViewController.CurrentViewHeight;
 							break;
 						case "CLONING TOOL":
 							height = clonningSubviewHeight;

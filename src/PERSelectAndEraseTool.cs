@@ -30,8 +30,13 @@ namespace PhotoEraser.Mac
         int LASSO_BRUSH_SIZE = 1;
         int _imageWidth;
         int _imageHeight;
+        /// <summary>
+        /// A polygon lasso has its first corner; a rectangle lasso's drag starts here.
+        /// </summary>
+        bool _polygonStarted;
+        CGPoint _rectangleStart;
 
-        public PERSelectEraseSubViewController.SELECTION_TYPE SelectionStyle { get; set; }
+        public PERSelectEraseSubpanelViewController.SELECTION_TYPE SelectionStyle { get; set; }
         public int BrushSize { get; set; }
 
         public PERSelectAndEraseTool () : base() 
@@ -52,6 +57,7 @@ namespace PhotoEraser.Mac
             _imageHeight = height;
             // A new size always starts with an empty mask.
             _mask = new PERImageMask (_imageWidth, _imageHeight);
+            _polygonStarted = false;
             NSNotificationCenter.DefaultCenter.PostNotificationName (kSelectionModifiedNotification, this);
         }
 
@@ -91,18 +97,38 @@ namespace PhotoEraser.Mac
             int y = (int)point.Y;
 
             // Erase mode is on only for FIX; every other style adds to the selection.
-            _mask.SetEraseMode (SelectionStyle == PERSelectEraseSubViewController.SELECTION_TYPE.FIX);
-            if (SelectionStyle == PERSelectEraseSubViewController.SELECTION_TYPE.FIX)
+            _mask.SetEraseMode (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.FIX);
+            if (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.FIX)
             {
                 _mask.MoveToPoint (x, y, BrushSize);
             }
-            else if (SelectionStyle == PERSelectEraseSubViewController.SELECTION_TYPE.LASSO_FREE)
+            else if (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.LASSO_FREE)
             {
                 _mask.MoveToPoint (x, y, LASSO_BRUSH_SIZE);
             }
-            else if (SelectionStyle == PERSelectEraseSubViewController.SELECTION_TYPE.BRUSH)
+            else if (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.BRUSH)
             {
                 _mask.MoveToPoint (x, y, BrushSize);
+            }
+            else if (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.LASSO)
+            {
+                // Each click adds a corner joined by a straight segment; a double click closes and
+                // fills the polygon.
+                if (_polygonStarted)
+                    _mask.AddPathToPoint (x, y, LASSO_BRUSH_SIZE);
+                else
+                    _mask.MoveToPoint (x, y, LASSO_BRUSH_SIZE);
+                _polygonStarted = true;
+                if (NSApplication.SharedApplication.CurrentEvent?.ClickCount == 2)
+                {
+                    _mask.FillPath ();
+                    _polygonStarted = false;
+                    NSNotificationCenter.DefaultCenter.PostNotificationName (kSelectionModifiedNotification, this);
+                }
+            }
+            else if (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.LASSO_FILL)
+            {
+                _rectangleStart = new CGPoint (x, y);
             }
 
         }
@@ -117,16 +143,16 @@ namespace PhotoEraser.Mac
             int x = (int)point.X;
             int y = (int)point.Y;
 
-            if (SelectionStyle == PERSelectEraseSubViewController.SELECTION_TYPE.FIX)
+            if (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.FIX)
             {
                 _mask.AddPathToPoint (x, y, BrushSize);
             }
-            else if (SelectionStyle == PERSelectEraseSubViewController.SELECTION_TYPE.LASSO_FREE)
+            else if (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.LASSO_FREE)
             {
                 _mask.AddPathToPoint (x, y, LASSO_BRUSH_SIZE);
 
             }
-            else if (SelectionStyle == PERSelectEraseSubViewController.SELECTION_TYPE.BRUSH)
+            else if (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.BRUSH)
             {
                 _mask.AddPathToPoint (x, y, BrushSize);
             }
@@ -142,23 +168,36 @@ namespace PhotoEraser.Mac
             int x = (int)point.X;
             int y = (int)point.Y;
 
-            if (SelectionStyle == PERSelectEraseSubViewController.SELECTION_TYPE.FIX)
+            if (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.FIX)
             {
                 _mask.AddPathToPoint (x, y, BrushSize);
                 // Observers are told only on mouse up, not during the drag.
                 NSNotificationCenter.DefaultCenter.PostNotificationName (kSelectionModifiedNotification, this);
 
             }
-            else if (SelectionStyle == PERSelectEraseSubViewController.SELECTION_TYPE.LASSO_FREE)
+            else if (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.LASSO_FREE)
             {
                 _mask.AddPathToPoint (x, y, LASSO_BRUSH_SIZE);
                 // Closes and fills the traced outline so the lasso selects its interior.
                 _mask.FillPath();
                 NSNotificationCenter.DefaultCenter.PostNotificationName (kSelectionModifiedNotification, this);
             }
-            else if (SelectionStyle == PERSelectEraseSubViewController.SELECTION_TYPE.BRUSH)
+            else if (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.BRUSH)
             {
                 _mask.AddPathToPoint (x, y, BrushSize);
+                NSNotificationCenter.DefaultCenter.PostNotificationName (kSelectionModifiedNotification, this);
+            }
+            else if (SelectionStyle == PERSelectEraseSubpanelViewController.SELECTION_TYPE.LASSO_FILL)
+            {
+                // The dragged rectangle is traced as an outline and filled.
+                int startX = (int)_rectangleStart.X;
+                int startY = (int)_rectangleStart.Y;
+                _mask.MoveToPoint (startX, startY, LASSO_BRUSH_SIZE);
+                _mask.AddPathToPoint (x, startY, LASSO_BRUSH_SIZE);
+                _mask.AddPathToPoint (x, y, LASSO_BRUSH_SIZE);
+                _mask.AddPathToPoint (startX, y, LASSO_BRUSH_SIZE);
+                _mask.AddPathToPoint (startX, startY, LASSO_BRUSH_SIZE);
+                _mask.FillPath ();
                 NSNotificationCenter.DefaultCenter.PostNotificationName (kSelectionModifiedNotification, this);
             }
 
@@ -187,10 +226,10 @@ namespace PhotoEraser.Mac
 
             switch (SelectionStyle)
             {
-                case PERSelectEraseSubViewController.SELECTION_TYPE.FIX:
-                case PERSelectEraseSubViewController.SELECTION_TYPE.PICK:
-                case PERSelectEraseSubViewController.SELECTION_TYPE.ERASE:
-                case PERSelectEraseSubViewController.SELECTION_TYPE.LASSO:
+                case PERSelectEraseSubpanelViewController.SELECTION_TYPE.FIX:
+                case PERSelectEraseSubpanelViewController.SELECTION_TYPE.PICK:
+                case PERSelectEraseSubpanelViewController.SELECTION_TYPE.ERASE:
+                case PERSelectEraseSubpanelViewController.SELECTION_TYPE.LASSO:
                     {
                         CGPoint point = new CGPoint(size.Width / 2, size.Height / 2);
 
@@ -215,9 +254,9 @@ namespace PhotoEraser.Mac
                         cursor = new NSCursor (image, new CGPoint(size.Width / 2, size.Height / 2));
                     }
                     break;
-                case PERSelectEraseSubViewController.SELECTION_TYPE.LASSO_FREE:
-                case PERSelectEraseSubViewController.SELECTION_TYPE.LASSO_FILL:
-                case PERSelectEraseSubViewController.SELECTION_TYPE.BRUSH:
+                case PERSelectEraseSubpanelViewController.SELECTION_TYPE.LASSO_FREE:
+                case PERSelectEraseSubpanelViewController.SELECTION_TYPE.LASSO_FILL:
+                case PERSelectEraseSubpanelViewController.SELECTION_TYPE.BRUSH:
                     {
                         var cursorSize = new CGSize(BrushSize * zoomScale, BrushSize * zoomScale);
 

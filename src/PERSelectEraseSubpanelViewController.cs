@@ -56,6 +56,88 @@ namespace PhotoEraser.Mac{
 
         #endregion
 
+        #region Shared panel
+
+        /// <summary>
+        /// How the select tool's mouse selects: BRUSH adds and FIX removes with the brush,
+        /// LASSO_FREE traces a curve, LASSO a polygon and LASSO_FILL a rectangle; PICK and ERASE
+        /// select nothing.
+        /// </summary>
+        public enum SELECTION_TYPE { BRUSH, FIX, PICK, ERASE, LASSO, LASSO_FREE, LASSO_FILL }
+
+        public static string kEraseNowNotification = "EraseNowNotification";
+        public static string kUpdateSelectEraseSubviewNotification = "UpdateSelectEraseSubviewNotification";
+
+        static PERSelectEraseSubpanelViewController _sharedObject;
+        static nfloat _postedViewHeight;
+
+        /// <summary>
+        /// The panel of the canvas's select tool: its modes set the tool's selection style and brush
+        /// size, and Erase posts kEraseNowNotification. The handlers are attached before the nib
+        /// loads, so they also get the starting mode.
+        /// </summary>
+        public static PERSelectEraseSubpanelViewController sharedObject()
+        {
+            if (_sharedObject == null) {
+                _sharedObject = new PERSelectEraseSubpanelViewController ();
+                var tool = PERImageDrawingView.sharedObject ().SelectAndEraseTool;
+                _sharedObject.SelectEraseToolChanged += (sender, e) => {
+                    tool.SelectionStyle = SelectionStyleFor (e);
+                    // The outline view reloads to give the panel its new height; the starting
+                    // mode only sets the height.
+                    var height = CurrentViewHeight;
+                    if (_postedViewHeight != 0 && height != _postedViewHeight)
+                        NSNotificationCenter.DefaultCenter.PostNotificationName (kUpdateSelectEraseSubviewNotification, null);
+                    _postedViewHeight = height;
+                };
+                _sharedObject.BrushSizeChanged += (sender, size) => tool.BrushSize = size;
+                _sharedObject.DoneActivated += (sender, e) => NSNotificationCenter.DefaultCenter.PostNotificationName (kEraseNowNotification, null);
+            }
+            return _sharedObject;
+        }
+
+        static SELECTION_TYPE SelectionStyleFor (SelectEraseInternalViewController.SelectEraseTool selectEraseTool)
+        {
+            switch (selectEraseTool) {
+            case SelectEraseInternalViewController.SelectEraseTool.BrushSelect:
+                return SELECTION_TYPE.BRUSH;
+            case SelectEraseInternalViewController.SelectEraseTool.BrushErase:
+                return SELECTION_TYPE.FIX;
+            case SelectEraseInternalViewController.SelectEraseTool.CurveSelect:
+                return SELECTION_TYPE.LASSO_FREE;
+            case SelectEraseInternalViewController.SelectEraseTool.PolygonSelect:
+                return SELECTION_TYPE.LASSO;
+            case SelectEraseInternalViewController.SelectEraseTool.RectangleSelect:
+                return SELECTION_TYPE.LASSO_FILL;
+            default:
+                return SELECTION_TYPE.PICK;
+            }
+        }
+
+        /// <summary>
+        /// The panel's height: the mode buttons and Erase, and the cutter switches or the brush
+        /// settings that show for the chosen mode.
+        /// </summary>
+        public static nfloat CurrentViewHeight {
+            get {
+                var panel = sharedObject ();
+                _ = panel.View;
+                nfloat height = 85;
+                if (!panel.paintCutterModeContainer.Hidden)
+                    height += panel.paintCutterModeContainerHeightConstraint.Constant;
+                if (!panel.paintBrushSettingsContainer.Hidden)
+                    height += panel.paintBrushSettingsHeightConstraint.Constant;
+                return height;
+            }
+        }
+
+        public void SetFrame (CoreGraphics.CGRect frame)
+        {
+            View.Frame = frame;
+        }
+
+        #endregion
+
         public new PERSelectEraseSubpanelView View{
             get{
                 return (PERSelectEraseSubpanelView)base.View;
