@@ -7,7 +7,6 @@ using System.Linq;
 using System.IO;
 
 using PhotoEditor.Shared;
-using SharedTools.Shared;
 
 
 namespace PhotoEraser.Mac
@@ -195,9 +194,10 @@ namespace PhotoEraser.Mac
 
 			                var returnModal = alert.RunModal ();
 			            
-			                // Only the Ok button removes the entry.
+			                // Only the Ok button removes the entry, found by the original path the
+			                // thumbnail stands for.
 			                if (returnModal == (int)NSAlertButtonReturn.First) {
-                                deleteFileFromRecentFilesArray (filePath);
+                                deleteFileFromRecentFilesArray (PreviewHelper.sharedInstance ().pathWithThumbPath (selectedFile.filePath));
 			                }
 
 			            }

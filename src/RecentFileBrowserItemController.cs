@@ -5,10 +5,11 @@ using AppKit;
 namespace PhotoEraser.Mac
 {
 	/// <summary>
-	/// Controller with no outlets or behaviour; it has only the unmanaged-handle constructor.
+	/// The recent files browser's item prototype, with no outlets or behaviour; it has only the
+	/// unmanaged-handle constructor.
 	/// </summary>
 	[Register ("RecentFileBrowserItemController")]
-	public class RecentFileBrowserItemController : NSViewController
+	public class RecentFileBrowserItemController : NSCollectionViewItem
 	{
 
 		#region Constructors
