@@ -123,7 +123,7 @@ namespace PhotoEraser.Mac.Tests
 			return found;
 		}
 
-		static System.Collections.Generic.IEnumerable<NSView> Views(NSView root)
+		public static System.Collections.Generic.IEnumerable<NSView> Views(NSView root)
 		{
 			return new[] { root }.Concat(root.Subviews.SelectMany(Views));
 		}
@@ -134,6 +134,29 @@ namespace PhotoEraser.Mac.Tests
 		public static NSButton ToolbarButton(string label) => (NSButton)Window.Toolbar.Items.First(i => i.Label == label).View;
 
 		public static void Popup(string title) => Menu(title, ((NSPopUpButton)Window.Toolbar.Items[0].View).Menu);
+
+		public static NSOutlineView ToolsPanel => Find<NSOutlineView>(Window.ContentView);
+
+		/// <summary>A click on the tools panel's row, which is stacked from the top.</summary>
+		public static void ClickRow(int row)
+		{
+			var view = ToolsPanel.Subviews[row];
+			ToolsPanel.MouseDown(NSEvent.MouseEvent(NSEventType.LeftMouseDown, view.ConvertPointToView(new CGPoint(5, 5), null), 0, 0, 0, null, 0, 1, 1));
+		}
+
+		public static void ClickHeader(string title)
+		{
+			var headers = ToolsPanel.Subviews.Select((view, row) => (view, row)).Where(r => r.view is PERRightPanelheaderCell);
+			ClickRow(headers.First(h => Find<NSTextField>(h.view).StringValue == title).row);
+		}
+
+		/// <summary>The title of the tools panel's open section, or null.</summary>
+		public static string OpenSection()
+		{
+			var panel = ToolsPanel;
+			return Enumerable.Range(0, (int)panel.RowCount).Select(row => panel.ItemAtRow(row))
+				.OfType<HeaderDataSourceTemplate>().FirstOrDefault(header => panel.IsItemExpanded(header))?.headerTitle;
+		}
 
 		/// <summary>A mouse event at an image pixel of the canvas, as the window would deliver it.</summary>
 		public static void Mouse(NSEventType type, double x, double y, int clicks = 1)
