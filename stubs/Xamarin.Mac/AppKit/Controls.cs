@@ -12,8 +12,8 @@ namespace AppKit
 {
 	public class NSCell : NSObject
 	{
-		public NSCell () { }
-		public NSCell (IntPtr handle) : base (handle) { }
+		internal NSCell () { }
+		internal NSCell (IntPtr handle) : base (handle) { }
 
 		public NSAttributedString AttributedTitle { get; set; } = new NSAttributedString ("");
 
@@ -67,10 +67,10 @@ namespace AppKit
 		double doubleValue;
 		NSAttributedString attributedValue;
 
-		public NSControl () { }
-		public NSControl (IntPtr handle) : base (handle) { }
-		public NSControl (NSCoder coder) : base (coder) { }
-		public NSControl (CGRect frameRect) : base (frameRect) { }
+		internal NSControl () { }
+		internal NSControl (IntPtr handle) : base (handle) { }
+		internal NSControl (NSCoder coder) : base (coder) { }
+		internal NSControl (CGRect frameRect) : base (frameRect) { }
 
 		public NSCell Cell {
 			get => cell ?? (Cell = new NSButtonCell ());
@@ -141,7 +141,7 @@ namespace AppKit
 
 	public class NSButton : NSControl
 	{
-		public NSButton () { }
+		internal NSButton () { }
 		public NSButton (IntPtr handle) : base (handle) { }
 		public NSButton (NSCoder coder) : base (coder) { }
 		public NSButton (CGRect frameRect) : base (frameRect) { }
@@ -166,10 +166,6 @@ namespace AppKit
 			set => Cell.State = value;
 		}
 
-		public override string StringValue {
-			get => Title;
-			set => Title = value;
-		}
 
 		public string KeyEquivalent { get; set; } = "";
 		public NSEventModifierMask KeyEquivalentModifierMask { get; set; }
@@ -185,8 +181,6 @@ namespace AppKit
 			switch (Cell.ButtonType) {
 			case NSButtonType.Toggle:
 			case NSButtonType.Switch:
-			case NSButtonType.PushOnPushOff:
-			case NSButtonType.OnOff:
 				State = State == NSCellStateValue.On ? NSCellStateValue.Off : NSCellStateValue.On;
 				break;
 			case NSButtonType.Radio:
@@ -199,7 +193,6 @@ namespace AppKit
 
 	public class NSTextField : NSControl
 	{
-		public NSTextField () { }
 		public NSTextField (IntPtr handle) : base (handle) { }
 		public NSTextField (NSCoder coder) : base (coder) { }
 		public NSTextField (CGRect frameRect) : base (frameRect) { }
@@ -210,20 +203,19 @@ namespace AppKit
 		public bool Bezeled { get; set; } = true;
 		public bool DrawsBackground { get; set; }
 
-		public event EventHandler EditingBegan;
+		/// <summary>Nothing is typed into a field here, so editing never begins.</summary>
+		public event EventHandler EditingBegan { add { } remove { } }
 	}
 
 	public class NSPopUpButton : NSButton
 	{
 		NSMenu menu;
 
-		public NSPopUpButton () { Menu = new NSMenu (); }
-		public NSPopUpButton (IntPtr handle) : base (handle) { Menu = new NSMenu (); }
 		public NSPopUpButton (NSCoder coder) : base (coder) { Menu = new NSMenu (); }
 
 		public NSMenu Menu {
 			get => menu;
-			set {
+			internal set {
 				menu = value;
 				menu.PopUp = this;
 			}
@@ -280,7 +272,6 @@ namespace AppKit
 	{
 		NSImage image;
 
-		public NSImageView () { }
 		public NSImageView (IntPtr handle) : base (handle) { }
 		public NSImageView (NSCoder coder) : base (coder) { }
 		public NSImageView (CGRect frameRect) : base (frameRect) { }
@@ -311,10 +302,9 @@ namespace AppKit
 		public double MinValue { get; set; }
 		public double MaxValue { get; set; }
 		public double DoubleValue { get; set; }
-		public bool Animating { get; private set; }
 
-		public void StartAnimation (NSObject sender) => Animating = true;
-		public void StopAnimation (NSObject sender) => Animating = false;
+		public void StartAnimation (NSObject sender) { }
+		public void StopAnimation (NSObject sender) { }
 	}
 
 	public class NSClipView : NSView
@@ -337,7 +327,6 @@ namespace AppKit
 		readonly List<NSMenuItem> items = new List<NSMenuItem> ();
 
 		public NSMenu () { }
-		public NSMenu (string aTitle) { Title = aTitle; }
 
 		public string Title { get; set; } = "";
 
@@ -393,7 +382,7 @@ namespace AppKit
 
 		public NSMenu Submenu {
 			get => submenu;
-			set {
+			internal set {
 				submenu = value;
 				submenu.SupermenuItem = this;
 			}
@@ -433,14 +422,13 @@ namespace AppKit
 
 	public class NSToolbarItem : NSObject
 	{
-		public string Label { get; set; } = "";
-		public NSView View { get; set; }
+		public string Label { get; internal set; } = "";
+		public NSView View { get; internal set; }
 	}
 
 	public class NSTableColumn : NSObject
 	{
-		public NSTableColumn (string identifier) { Identifier = identifier; }
+		public NSTableColumn (string identifier) { }
 
-		public string Identifier { get; }
 	}
 }

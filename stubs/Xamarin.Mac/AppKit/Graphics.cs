@@ -10,13 +10,9 @@ using SkiaSharp;
 
 namespace AppKit
 {
-	public enum NSCompositingOperation : ulong
-	{
-		Clear, Copy, SourceOver, SourceIn, SourceOut, SourceAtop, DestinationOver, DestinationIn, DestinationOut, DestinationAtop, Xor, PlusDarker,
-		PlusLighter = 13,
-	}
+	public enum NSCompositingOperation : ulong { Copy = 1, SourceOver = 2, DestinationOut = 8 }
 
-	public enum NSBitmapImageFileType : ulong { Tiff, Bmp, Gif, Jpeg, Png, Jpeg2000 }
+	public enum NSBitmapImageFileType : ulong { Jpeg = 3 }
 
 	public class NSColor : NSObject
 	{
@@ -189,18 +185,8 @@ namespace AppKit
 		static SKBlendMode BlendMode (NSCompositingOperation operation)
 		{
 			switch (operation) {
-			case NSCompositingOperation.Clear: return SKBlendMode.Clear;
 			case NSCompositingOperation.Copy: return SKBlendMode.Src;
-			case NSCompositingOperation.SourceIn: return SKBlendMode.SrcIn;
-			case NSCompositingOperation.SourceOut: return SKBlendMode.SrcOut;
-			case NSCompositingOperation.SourceAtop: return SKBlendMode.SrcATop;
-			case NSCompositingOperation.DestinationOver: return SKBlendMode.DstOver;
-			case NSCompositingOperation.DestinationIn: return SKBlendMode.DstIn;
 			case NSCompositingOperation.DestinationOut: return SKBlendMode.DstOut;
-			case NSCompositingOperation.DestinationAtop: return SKBlendMode.DstATop;
-			case NSCompositingOperation.Xor: return SKBlendMode.Xor;
-			case NSCompositingOperation.PlusDarker: return SKBlendMode.Darken;
-			case NSCompositingOperation.PlusLighter: return SKBlendMode.Plus;
 			default: return SKBlendMode.SrcOver;
 			}
 		}
@@ -229,13 +215,11 @@ namespace AppKit
 
 		public CGImage CGImage => Context.ToImage ();
 
-		/// <summary>The encoded file; JPEG takes its quality from CompressionFactor (0..1). Null for JPEG 2000.</summary>
+		/// <summary>The encoded JPEG file, its quality from CompressionFactor (0..1).</summary>
 		public NSData RepresentationUsingTypeProperties (NSBitmapImageFileType storageType, NSDictionary properties)
 		{
-			var types = new[] { UTType.TIFF, UTType.BMP, UTType.GIF, UTType.JPEG, UTType.PNG, UTType.JPEG2000 };
 			var factor = properties?.ObjectForKey (CompressionFactor) as NSNumber;
-			var bytes = ImageCodec.Encode (CGImage, types [(int)storageType], factor == null ? 90 : (int)Math.Round (Math.Clamp (factor.DoubleValue, 0, 1) * 100));
-			return bytes == null ? null : new NSData (bytes);
+			return new NSData (ImageCodec.Encode (CGImage, UTType.JPEG, factor == null ? 90 : (int)Math.Round (Math.Clamp (factor.DoubleValue, 0, 1) * 100)));
 		}
 	}
 
@@ -344,22 +328,13 @@ namespace AppKit
 		}
 	}
 
-	/// <summary>Holds its image and hot spot; nothing shows it.</summary>
+	/// <summary>Holds nothing: no pointer is shown here.</summary>
 	public class NSCursor : NSObject
 	{
-		public NSCursor (NSImage newImage, CGPoint aPoint)
-		{
-			Image = newImage;
-			HotSpot = aPoint;
-		}
+		public NSCursor (NSImage newImage, CGPoint aPoint) { }
 
-		public static NSCursor ArrowCursor { get; } = new NSCursor (new NSImage (new CGSize (16, 16)), CGPoint.Empty);
+		public static NSCursor ArrowCursor { get; } = new NSCursor (null, CGPoint.Empty);
 
-		public static NSCursor CurrentCursor { get; private set; } = ArrowCursor;
-
-		public void Set () => CurrentCursor = this;
-
-		internal NSImage Image { get; }
-		internal CGPoint HotSpot { get; }
+		public void Set () { }
 	}
 }

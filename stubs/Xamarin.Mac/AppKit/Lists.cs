@@ -125,7 +125,6 @@ namespace AppKit
 	{
 		NSObject representedObject;
 
-		public NSCollectionViewItem () { }
 		public NSCollectionViewItem (IntPtr handle) : base (handle) { }
 		public NSCollectionViewItem (NSCoder coder) : base (coder) { }
 
@@ -148,15 +147,13 @@ namespace AppKit
 		NSIndexSet selectionIndexes = new NSIndexSet ();
 		NSObject content;
 
-		public NSCollectionView () { }
-		public NSCollectionView (IntPtr handle) : base (handle) { }
 		public NSCollectionView (NSCoder coder) : base (coder) { }
 
 		[Outlet]
-		public NSCollectionViewItem ItemPrototype { get; set; }
+		public NSCollectionViewItem ItemPrototype { get; internal set; }
 
 		public NSColor[] BackgroundColors { get; set; }
-		public CGSize MinItemSize { get; set; }
+		public CGSize MinItemSize { get; internal set; }
 
 		/// <summary>One copy of the item prototype per object, laid out in a row.</summary>
 		[Export ("content")]

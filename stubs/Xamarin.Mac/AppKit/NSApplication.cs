@@ -49,10 +49,10 @@ namespace AppKit
 		}
 
 		[Outlet]
-		public NSApplicationDelegate Delegate { get; set; }
+		public NSApplicationDelegate Delegate { get; internal set; }
 
 		[Outlet]
-		public NSMenu MainMenu { get; set; }
+		public NSMenu MainMenu { get; internal set; }
 
 		public NSWindow MainWindow { get; private set; }
 		public NSWindow KeyWindow { get; private set; }
@@ -164,20 +164,19 @@ namespace AppKit
 		NSView contentView;
 		CGRect frame;
 
-		public NSWindow () { ContentView = new NSView (); }
 		public NSWindow (IntPtr handle) : base (handle) { ContentView = new NSView (); }
 		public NSWindow (NSCoder coder) : base (coder) { ContentView = new NSView (); }
 
 		public NSView ContentView {
 			get => contentView;
-			set {
+			internal set {
 				contentView = value;
 				value.ContentWindow = this;
 			}
 		}
 
 		public string Title { get; set; } = "";
-		public NSToolbar Toolbar { get; set; }
+		public NSToolbar Toolbar { get; internal set; }
 		public CGRect Frame => frame;
 		public NSScreen Screen => NSScreen.MainScreen;
 		public NSObject WeakDelegate { get; set; }

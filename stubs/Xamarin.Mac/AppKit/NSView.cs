@@ -12,9 +12,9 @@ namespace AppKit
 {
 	public class NSResponder : NSObject
 	{
-		public NSResponder () { }
-		public NSResponder (IntPtr handle) : base (handle) { }
-		public NSResponder (NSCoder coder) : base (coder) { }
+		internal NSResponder () { }
+		internal NSResponder (IntPtr handle) : base (handle) { }
+		internal NSResponder (NSCoder coder) : base (coder) { }
 
 		public virtual void MouseDown (NSEvent theEvent) { }
 		public virtual void MouseDragged (NSEvent theEvent) { }
@@ -46,7 +46,6 @@ namespace AppKit
 
 		public CGRect Bounds => new CGRect (0, 0, frame.Width, frame.Height);
 
-		public virtual void SetFrameSize (CGSize newSize) => Frame = new CGRect (Frame.Location, newSize);
 
 		public virtual bool Hidden {
 			get => hidden;
@@ -65,7 +64,7 @@ namespace AppKit
 			}
 		}
 
-		public CALayer Layer { get; set; }
+		public CALayer Layer { get; internal set; }
 
 		public NSView Superview { get; private set; }
 
@@ -194,9 +193,8 @@ namespace AppKit
 		public NSEventModifierMask ModifierFlags { get; private set; }
 		public nint ClickCount { get; private set; }
 		public ushort KeyCode { get; private set; }
-		public string Characters { get; private set; }
 		public string CharactersIgnoringModifiers { get; private set; }
-		public nint TrackingNumber { get; private set; }
+		internal nint TrackingNumber { get; private set; }
 
 		public NSTrackingArea TrackingArea => NSTrackingArea.WithNumber (TrackingNumber);
 
@@ -211,7 +209,7 @@ namespace AppKit
 			=> Current (new NSEvent { Type = type, LocationInWindow = location, ModifierFlags = flags, ClickCount = cCount });
 
 		public static NSEvent KeyEvent (NSEventType type, CGPoint location, NSEventModifierMask flags, double time, nint wNum, NSGraphicsContext context, string keys, string ukeys, bool isARepeat, ushort code)
-			=> Current (new NSEvent { Type = type, LocationInWindow = location, ModifierFlags = flags, Characters = keys, CharactersIgnoringModifiers = ukeys, KeyCode = code });
+			=> Current (new NSEvent { Type = type, LocationInWindow = location, ModifierFlags = flags, CharactersIgnoringModifiers = ukeys, KeyCode = code });
 
 		public static NSEvent EnterExitEvent (NSEventType type, CGPoint location, NSEventModifierMask flags, double time, nint wNum, NSGraphicsContext context, nint eNum, nint tNum, IntPtr data)
 			=> Current (new NSEvent { Type = type, LocationInWindow = location, ModifierFlags = flags, TrackingNumber = tNum });
@@ -226,15 +224,11 @@ namespace AppKit
 
 		public NSTrackingArea (CGRect rect, NSTrackingAreaOptions options, NSObject owner, NSDictionary userInfo)
 		{
-			Rect = rect;
-			Options = options;
 			Owner = owner;
 			lock (areas)
 				areas.Add (new WeakReference<NSTrackingArea> (this));
 		}
 
-		public CGRect Rect { get; }
-		public NSTrackingAreaOptions Options { get; }
 		public NSObject Owner { get; }
 
 		internal static NSTrackingArea WithNumber (nint number)
@@ -249,20 +243,15 @@ namespace AppKit
 		public const float DefaultMultiplier = 1;
 
 		public static NSLayoutConstraint Create (NSObject view1, NSLayoutAttribute attribute1, NSLayoutRelation relation, NSObject view2, NSLayoutAttribute attribute2, nfloat multiplier, nfloat constant)
-			=> new NSLayoutConstraint { FirstItem = view1, FirstAttribute = attribute1, Relation = relation, SecondItem = view2, SecondAttribute = attribute2, Multiplier = multiplier, Constant = constant };
+			=> new NSLayoutConstraint { FirstItem = view1, Constant = constant };
 
 		public NSObject FirstItem { get; private set; }
-		public NSLayoutAttribute FirstAttribute { get; private set; }
-		public NSLayoutRelation Relation { get; private set; }
-		public NSObject SecondItem { get; private set; }
-		public NSLayoutAttribute SecondAttribute { get; private set; }
-		public nfloat Multiplier { get; private set; } = 1;
 		public nfloat Constant { get; set; }
 	}
 
 	public class NSScreen : NSObject
 	{
-		public static NSScreen MainScreen { get; } = new NSScreen ();
+		internal static NSScreen MainScreen { get; } = new NSScreen ();
 
 		public CGRect Frame => new CGRect (0, 0, 1440, 900);
 

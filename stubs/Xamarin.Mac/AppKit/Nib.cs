@@ -73,12 +73,12 @@ namespace AppKit
 	sealed class Nib
 	{
 		static readonly Dictionary<string, Type> elementTypes = new Dictionary<string, Type> {
-			["window"] = typeof (NSWindow), ["view"] = typeof (NSView), ["customView"] = typeof (NSView),
+			["view"] = typeof (NSView), ["customView"] = typeof (NSView),
 			["button"] = typeof (NSButton), ["textField"] = typeof (NSTextField), ["popUpButton"] = typeof (NSPopUpButton),
 			["menu"] = typeof (NSMenu), ["menuItem"] = typeof (NSMenuItem), ["toolbar"] = typeof (NSToolbar),
 			["toolbarItem"] = typeof (NSToolbarItem), ["imageView"] = typeof (NSImageView), ["slider"] = typeof (NSSlider),
 			["box"] = typeof (NSBox), ["collectionView"] = typeof (NSCollectionView), ["collectionViewItem"] = typeof (NSCollectionViewItem),
-			["arrayController"] = typeof (NSArrayController), ["customObject"] = typeof (NSObject), ["constraint"] = typeof (NSLayoutConstraint),
+			["arrayController"] = typeof (NSArrayController), ["constraint"] = typeof (NSLayoutConstraint),
 		};
 
 		static readonly Dictionary<string, XDocument> documents = new Dictionary<string, XDocument> ();
@@ -128,8 +128,6 @@ namespace AppKit
 			switch (id) {
 			case "-2":
 				return owner;
-			case "-3":
-				return NSApplication.SharedApplication;
 			default:
 				return objects.TryGetValue (id, out var found) ? found : null;
 			}
@@ -165,8 +163,6 @@ namespace AppKit
 
 		static nfloat Number (XElement element, string attribute) => (nfloat)double.Parse ((string)element.Attribute (attribute) ?? "0", CultureInfo.InvariantCulture);
 
-		static bool Yes (XElement element, string attribute) => (string)element.Attribute (attribute) == "YES";
-
 		void Configure (NSObject obj, XElement element)
 		{
 			var title = (string)element.Attribute ("title");
@@ -179,8 +175,7 @@ namespace AppKit
 				break;
 			case NSMenuItem menuItem:
 				menuItem.Title = title ?? "";
-				menuItem.Hidden = Yes (element, "hidden");
-				menuItem.Enabled = !((string)element.Attribute ("enabled") == "NO");
+				menuItem.Enabled = (string)element.Attribute ("enabled") != "NO";
 				break;
 			case NSToolbarItem toolbarItem:
 				toolbarItem.Label = (string)element.Attribute ("label") ?? "";
@@ -192,20 +187,11 @@ namespace AppKit
 				break;
 			case NSButton button:
 				button.Title = title ?? "";
-				button.State = (string)element.Attribute ("state") == "on" ? NSCellStateValue.On : NSCellStateValue.Off;
 				var buttonType = (string)element.Attribute ("type");
 				if (buttonType != null)
 					button.SetButtonType ((NSButtonType)Enum.Parse (typeof (NSButtonType), buttonType, true));
 				break;
-			case NSTextField textField:
-				textField.StringValue = (string)element.Attribute ("stringValue") ?? "";
-				textField.Editable = Yes (element, "editable");
-				break;
 			}
-			if (obj is NSControl control)
-				control.Enabled = !((string)element.Attribute ("enabled") == "NO");
-			if (obj is NSView view)
-				view.Hidden = Yes (element, "hidden");
 
 			foreach (var child in element.Elements ()) {
 				var key = (string)child.Attribute ("key");
@@ -330,11 +316,11 @@ namespace Foundation
 namespace ObjCRuntime
 {
 	/// <summary>Finds the managed type registered under an Objective-C class name.</summary>
-	public static class Class
+	internal static class Class
 	{
 		static readonly Dictionary<string, Type> registered = new Dictionary<string, Type> ();
 
-		public static Type Lookup (string name)
+		internal static Type Lookup (string name)
 		{
 			lock (registered) {
 				if (!registered.TryGetValue (name, out var type)) {

@@ -17,7 +17,6 @@ namespace AppKit
 		public NSAlertStyle AlertStyle { get; set; }
 		public string MessageText { get; set; } = "";
 		public string InformativeText { get; set; } = "";
-		public NSButton[] Buttons => buttons.ToArray ();
 
 		public NSButton AddButton (string title)
 		{
@@ -61,9 +60,9 @@ namespace AppKit
 		public string NameFieldStringValue { get; set; } = "";
 		public NSUrl Url { get; private set; }
 
-		protected virtual string Prompt => $"{Title}: a path (suggested: {NameFieldStringValue}), or an empty line to cancel";
+		internal virtual string Prompt => $"{(Title.Length > 0 ? Title : "Save")}: a path (suggested: {NameFieldStringValue}), or an empty line to cancel";
 
-		protected virtual bool Accepts (string path) => true;
+		internal virtual bool Accepts (string path) => true;
 
 		public nint RunModal ()
 		{
@@ -91,10 +90,10 @@ namespace AppKit
 
 		public NSUrl[] Urls => Url == null ? new NSUrl[0] : new[] { Url };
 
-		protected override string Prompt => $"{Title}: the path of a{(CanChooseFiles ? " file" : "")}{(CanChooseFiles && CanChooseDirectories ? " or" : "")}{(CanChooseDirectories ? " folder" : "")} to open, or an empty line to cancel";
+		internal override string Prompt => $"{(Title.Length > 0 ? Title : "Open")}: the path of a{(CanChooseFiles ? " file" : "")}{(CanChooseFiles && CanChooseDirectories ? " or" : "")}{(CanChooseDirectories ? " folder" : "")} to open, or an empty line to cancel";
 
 		/// <summary>A folder where folders may be chosen, or a file of the allowed types where files may be.</summary>
-		protected override bool Accepts (string path)
+		internal override bool Accepts (string path)
 		{
 			if (Directory.Exists (path))
 				return CanChooseDirectories;
@@ -137,12 +136,6 @@ namespace AppKit
 
 		readonly NSMutableDictionary contents = new NSMutableDictionary ();
 
-		public nint ClearContents ()
-		{
-			foreach (var key in contents.Keys)
-				contents.Remove (key);
-			return 0;
-		}
 
 		public bool SetStringForType (string str, string dataType)
 		{

@@ -18,7 +18,6 @@ namespace CoreAnimation
 		public CGRect Bounds => new CGRect (0, 0, Frame.Width, Frame.Height);
 		public CGImage Contents { get; set; }
 		public string ContentsGravity { get; set; }
-		public CALayer[] Sublayers => sublayers.ToArray ();
 
 		public void AddSublayer (CALayer layer) => sublayers.Add (layer);
 	}

@@ -11,24 +11,12 @@ namespace CoreGraphics
 		public static CGColorSpace CreateDeviceRGB () => new CGColorSpace ();
 	}
 
-	public enum CGImageAlphaInfo
-	{
-		None = 0,
-		PremultipliedLast = 1,
-		PremultipliedFirst = 2,
-		Last = 3,
-		First = 4,
-		NoneSkipLast = 5,
-	}
+	public enum CGImageAlphaInfo { PremultipliedLast = 1 }
 
-	public enum CGInterpolationQuality { Default, None, Low, Medium, High }
+	public enum CGInterpolationQuality { High = 4 }
 
 	[Flags]
-	public enum CGGradientDrawingOptions
-	{
-		DrawsBeforeStartLocation = 1,
-		DrawsAfterEndLocation = 2,
-	}
+	public enum CGGradientDrawingOptions { DrawsBeforeStartLocation = 1 }
 
 	/// <summary>An RGBA colour (components 0..1), or a pattern that tiles an image.</summary>
 	public class CGColor
@@ -73,8 +61,8 @@ namespace CoreGraphics
 		}
 
 		/// <summary>
-		/// Makes a clamped shader through the factory; where an option flag is missing a hard stop to
-		/// transparent at 0 or 1 leaves that side unpainted.
+		/// Makes a clamped shader through the factory; hard stops to transparent leave unpainted what
+		/// lies past the end and, without DrawsBeforeStartLocation, before the start.
 		/// </summary>
 		internal SKShader CreateShader (CGGradientDrawingOptions options, Func<SKColor[], float[], SKShader> factory)
 		{
@@ -84,10 +72,8 @@ namespace CoreGraphics
 				skColors.InsertRange (0, new[] { SKColors.Transparent, skColors [0] });
 				stops.InsertRange (0, new[] { 0f, 0f });
 			}
-			if ((options & CGGradientDrawingOptions.DrawsAfterEndLocation) == 0) {
-				skColors.AddRange (new[] { skColors [skColors.Count - 1], SKColors.Transparent });
-				stops.AddRange (new[] { 1f, 1f });
-			}
+			skColors.AddRange (new[] { skColors [skColors.Count - 1], SKColors.Transparent });
+			stops.AddRange (new[] { 1f, 1f });
 			return factory (skColors.ToArray (), stops.ToArray ());
 		}
 	}

@@ -45,8 +45,7 @@ namespace CoreGraphics
 			set => state.InterpolationQuality = value;
 		}
 
-		SKSamplingOptions Sampling => state.InterpolationQuality == CGInterpolationQuality.None ? new SKSamplingOptions (SKFilterMode.Nearest)
-			: state.InterpolationQuality == CGInterpolationQuality.High ? new SKSamplingOptions (SKFilterMode.Linear, SKMipmapMode.Linear)
+		SKSamplingOptions Sampling => state.InterpolationQuality == CGInterpolationQuality.High ? new SKSamplingOptions (SKFilterMode.Linear, SKMipmapMode.Linear)
 			: new SKSamplingOptions (SKFilterMode.Linear);
 
 		internal void SaveState ()

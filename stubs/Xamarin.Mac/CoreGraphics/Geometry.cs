@@ -34,7 +34,7 @@ namespace CoreGraphics
 		public CGSize (nfloat width, nfloat height) { Width = width; Height = height; }
 		public CGSize (double width, double height) { Width = (nfloat)width; Height = (nfloat)height; }
 
-		public bool IsEmpty => Width == 0 && Height == 0;
+		internal bool IsEmpty => Width == 0 && Height == 0;
 
 		public static bool operator == (CGSize a, CGSize b) => a.Width == b.Width && a.Height == b.Height;
 		public static bool operator != (CGSize a, CGSize b) => !(a == b);
@@ -44,11 +44,11 @@ namespace CoreGraphics
 		public override string ToString () => $"{{{Width}, {Height}}}";
 	}
 
-	public struct CGRect : IEquatable<CGRect>
+	public struct CGRect
 	{
 		public static readonly CGRect Empty;
 
-		public CGPoint Location;
+		internal CGPoint Location;
 		public CGSize Size;
 
 		public CGRect (nfloat x, nfloat y, nfloat width, nfloat height)
@@ -67,15 +67,11 @@ namespace CoreGraphics
 		public nfloat Y { get => Location.Y; set => Location.Y = value; }
 		public nfloat Width { get => Size.Width; set => Size.Width = value; }
 		public nfloat Height { get => Size.Height; set => Size.Height = value; }
-		public nfloat Left => X;
-		public nfloat Right => X + Width;
-		public nfloat Top => Y;
-		public nfloat Bottom => Y + Height;
 
-		public nfloat GetMinX () => Width < 0 ? X + Width : X;
-		public nfloat GetMinY () => Height < 0 ? Y + Height : Y;
-		public nfloat GetMaxX () => Width < 0 ? X : X + Width;
-		public nfloat GetMaxY () => Height < 0 ? Y : Y + Height;
+		internal nfloat GetMinX () => Width < 0 ? X + Width : X;
+		internal nfloat GetMinY () => Height < 0 ? Y + Height : Y;
+		internal nfloat GetMaxX () => Width < 0 ? X : X + Width;
+		internal nfloat GetMaxY () => Height < 0 ? Y : Y + Height;
 		public nfloat GetMidX () => X + Width / 2;
 		public nfloat GetMidY () => Y + Height / 2;
 
@@ -85,23 +81,21 @@ namespace CoreGraphics
 
 		public static bool operator == (CGRect a, CGRect b) => a.Location == b.Location && a.Size == b.Size;
 		public static bool operator != (CGRect a, CGRect b) => !(a == b);
-		public bool Equals (CGRect other) => this == other;
 		public override bool Equals (object obj) => obj is CGRect r && this == r;
 		public override int GetHashCode () => HashCode.Combine (Location, Size);
-		public override string ToString () => $"{{{Location}, {Size}}}";
 	}
 
 	/// <summary>Maps (x, y) to (xx*x + xy*y + x0, yx*x + yy*y + y0).</summary>
 	public struct CGAffineTransform
 	{
-		public nfloat xx, yx, xy, yy, x0, y0;
+		internal nfloat xx, yx, xy, yy, x0, y0;
 
 		public CGAffineTransform (nfloat xx, nfloat yx, nfloat xy, nfloat yy, nfloat x0, nfloat y0)
 		{
 			this.xx = xx; this.yx = yx; this.xy = xy; this.yy = yy; this.x0 = x0; this.y0 = y0;
 		}
 
-		public static CGAffineTransform MakeIdentity () => new CGAffineTransform (1, 0, 0, 1, 0, 0);
+		internal static CGAffineTransform MakeIdentity () => new CGAffineTransform (1, 0, 0, 1, 0, 0);
 
 		public static CGAffineTransform MakeRotation (nfloat angle)
 		{
@@ -110,7 +104,7 @@ namespace CoreGraphics
 			return new CGAffineTransform (cos, sin, -sin, cos, 0, 0);
 		}
 
-		public CGPoint TransformPoint (CGPoint point) => new CGPoint (xx * point.X + xy * point.Y + x0, yx * point.X + yy * point.Y + y0);
+		internal CGPoint TransformPoint (CGPoint point) => new CGPoint (xx * point.X + xy * point.Y + x0, yx * point.X + yy * point.Y + y0);
 
 		/// <summary>The bounding box of the transformed corners.</summary>
 		public CGRect TransformRect (CGRect rect)
@@ -128,7 +122,7 @@ namespace CoreGraphics
 		}
 
 		/// <summary>This transform followed by b.</summary>
-		public static CGAffineTransform Multiply (CGAffineTransform a, CGAffineTransform b) => new CGAffineTransform (
+		internal static CGAffineTransform Multiply (CGAffineTransform a, CGAffineTransform b) => new CGAffineTransform (
 			a.xx * b.xx + a.yx * b.xy, a.xx * b.yx + a.yx * b.yy,
 			a.xy * b.xx + a.yy * b.xy, a.xy * b.yx + a.yy * b.yy,
 			a.x0 * b.xx + a.y0 * b.xy + b.x0, a.x0 * b.yx + a.y0 * b.yy + b.y0);

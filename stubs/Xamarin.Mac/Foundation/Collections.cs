@@ -22,10 +22,8 @@ namespace Foundation
 		public static implicit operator string (NSString str) => str?.Value;
 		public static explicit operator NSString (string str) => str == null ? null : new NSString (str);
 
-		public nint Length => Value.Length;
 
 		public override string ToString () => Value;
-		public override string Description => Value;
 		public override bool Equals (object obj) => obj is NSString other && other.Value == Value;
 		public override int GetHashCode () => Value.GetHashCode ();
 
@@ -91,7 +89,7 @@ namespace Foundation
 
 		public NSNumber (bool value) { this.value = value ? 1 : 0; isBool = true; }
 		public NSNumber (int value) { this.value = value; isInteger = true; }
-		public NSNumber (long value) { this.value = value; isInteger = true; }
+		internal NSNumber (long value) { this.value = value; isInteger = true; }
 		public NSNumber (double value) { this.value = value; }
 
 		public static implicit operator NSNumber (int value) => new NSNumber (value);
@@ -99,18 +97,18 @@ namespace Foundation
 		public bool BoolValue => value != 0;
 		public short Int16Value => (short)value;
 		public int Int32Value => (int)value;
-		public long Int64Value => (long)value;
-		public ulong UInt64Value => (ulong)value;
+		internal long Int64Value => (long)value;
+		internal ulong UInt64Value => (ulong)value;
 		public nint NIntValue => (nint)value;
 		public nuint NUIntValue => (nuint)value;
-		public double DoubleValue => value;
+		internal double DoubleValue => value;
 
 		internal bool IsBool => isBool;
 		internal bool IsInteger => isInteger;
 
 		public override bool Equals (object obj) => obj is NSNumber other && other.value == value;
 		public override int GetHashCode () => value.GetHashCode ();
-		public override string Description => isBool ? (BoolValue ? "1" : "0") : value.ToString (System.Globalization.CultureInfo.InvariantCulture);
+		internal override string Description => isBool ? (BoolValue ? "1" : "0") : value.ToString (System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public class NSArray : NSObject, IEnumerable<NSObject>
@@ -192,7 +190,7 @@ namespace Foundation
 
 		public static NSDictionary FromFile (string path) => PropertyList.Read (path) as NSDictionary;
 
-		public nuint Count => (nuint)Pairs.Count;
+		internal nuint Count => (nuint)Pairs.Count;
 
 		public NSObject[] Keys => Pairs.Select (p => p.Key).ToArray ();
 
@@ -236,7 +234,7 @@ namespace Foundation
 	{
 		internal readonly SortedSet<nuint> Indexes = new SortedSet<nuint> ();
 
-		public NSIndexSet () { }
+		internal NSIndexSet () { }
 
 		public static NSIndexSet FromIndex (nint index)
 		{
@@ -245,7 +243,7 @@ namespace Foundation
 			return set;
 		}
 
-		public nuint Count => (nuint)Indexes.Count;
+		internal nuint Count => (nuint)Indexes.Count;
 
 		public override bool Equals (object obj) => obj is NSIndexSet other && other.Indexes.SetEquals (Indexes);
 		public override int GetHashCode () => Indexes.Count;

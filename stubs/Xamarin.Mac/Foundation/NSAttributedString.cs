@@ -10,8 +10,8 @@ namespace Foundation
 	{
 		public NSRange (nint start, nint len) { Location = start; Length = len; }
 
-		public nint Location;
-		public nint Length;
+		internal nint Location;
+		internal nint Length;
 	}
 
 	/// <summary>Text with attributes kept per character.</summary>
@@ -20,9 +20,9 @@ namespace Foundation
 		internal string Text = "";
 		internal List<NSDictionary> Attributes = new List<NSDictionary> ();
 
-		public NSAttributedString () { }
+		internal NSAttributedString () { }
 
-		public NSAttributedString (string str) : this (str, new NSDictionary ()) { }
+		internal NSAttributedString (string str) : this (str, new NSDictionary ()) { }
 
 		public NSAttributedString (string str, NSDictionary attributes)
 		{
@@ -30,7 +30,7 @@ namespace Foundation
 			Attributes = Enumerable.Repeat (attributes ?? new NSDictionary (), Text.Length).ToList ();
 		}
 
-		public NSAttributedString (NSAttributedString other)
+		internal NSAttributedString (NSAttributedString other)
 		{
 			Text = other.Text;
 			Attributes = new List<NSDictionary> (other.Attributes);
@@ -40,7 +40,7 @@ namespace Foundation
 
 		public nint Length => Text.Length;
 
-		public override string Description => Text;
+		internal override string Description => Text;
 
 		public NSObject GetAttribute (NSString attribute, nint location, out NSRange effectiveRange)
 		{

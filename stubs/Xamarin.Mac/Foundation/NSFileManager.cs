@@ -37,7 +37,7 @@ namespace Foundation
 
 		public static NSUrl FromString (string s) => new NSUrl (s);
 
-		public string AbsoluteString => absolute;
+		internal string AbsoluteString => absolute;
 
 		public string Path {
 			get {
@@ -63,9 +63,6 @@ namespace Foundation
 
 		public NSUrl AppendPathExtension (string extension) => FromFilename (Path + "." + extension);
 
-		public override string Description => absolute;
-		public override bool Equals (object obj) => obj is NSUrl other && other.absolute == absolute;
-		public override int GetHashCode () => absolute.GetHashCode ();
 
 		/// <summary>Bookmark data is the path's bytes; it resolves while the path exists.</summary>
 		public NSData CreateBookmarkData (NSUrlBookmarkCreationOptions options, string[] resourceValues, NSUrl relativeUrl, out NSError error)

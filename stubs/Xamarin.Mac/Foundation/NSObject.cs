@@ -12,14 +12,14 @@ namespace Foundation
 	public sealed class RegisterAttribute : Attribute
 	{
 		public RegisterAttribute (string name) { Name = name; }
-		public string Name { get; }
+		internal string Name { get; }
 	}
 
 	[AttributeUsage (AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Constructor, AllowMultiple = true)]
 	public class ExportAttribute : Attribute
 	{
 		public ExportAttribute (string selector) { Selector = selector; }
-		public string Selector { get; }
+		internal string Selector { get; }
 	}
 
 	public sealed class ActionAttribute : ExportAttribute
@@ -34,7 +34,7 @@ namespace Foundation
 	public class NSCoder : NSObject { }
 
 	[Flags]
-	public enum NSKeyValueObservingOptions : ulong { New = 1, Old = 2, Initial = 4, Prior = 8 }
+	public enum NSKeyValueObservingOptions : ulong { New = 1, Old = 2 }
 
 	public class NSObject : IDisposable
 	{
@@ -54,8 +54,8 @@ namespace Foundation
 		Dictionary<string, (NSObject, string)> bindings;
 
 		public NSObject () { Handle = (IntPtr)Interlocked.Increment (ref lastHandle); }
-		public NSObject (IntPtr handle) : this () { }
-		public NSObject (NSCoder coder) : this () { }
+		internal NSObject (IntPtr handle) : this () { }
+		internal NSObject (NSCoder coder) : this () { }
 
 		public IntPtr Handle { get; }
 
@@ -63,7 +63,7 @@ namespace Foundation
 
 		public void Dispose () { }
 
-		public virtual string Description => string.Format ("<{0}: 0x{1:x}>", GetType ().Name, (long)Handle);
+		internal virtual string Description => string.Format ("<{0}: 0x{1:x}>", GetType ().Name, (long)Handle);
 
 		public override string ToString () => Description;
 
@@ -106,7 +106,7 @@ namespace Foundation
 			p.SetValue (this, ToManaged (value, p.PropertyType));
 		}
 
-		public NSObject ValueForKeyPath (NSString keyPath)
+		internal NSObject ValueForKeyPath (NSString keyPath)
 		{
 			NSObject current = this;
 			foreach (var key in ((string)keyPath).Split ('.')) {
@@ -253,7 +253,7 @@ namespace Foundation
 		#endregion
 	}
 
-	public sealed class NSNull : NSObject
+	internal sealed class NSNull : NSObject
 	{
 		public static readonly NSNull Null = new NSNull ();
 		NSNull () { }

@@ -114,9 +114,8 @@ namespace Foundation
 
 	public class NSNotification : NSObject
 	{
-		internal NSNotification (string name, NSObject obj) { Name = name; Object = obj; }
+		internal NSNotification (string name, NSObject obj) { Object = obj; }
 
-		public string Name { get; }
 		public NSObject Object { get; }
 	}
 
