@@ -53,23 +53,8 @@ namespace PhotoEraser.Mac
 			alignedSwitch.Title = "Aligned".ForKey();
 			resetSourceButton.Title = "Reset Source".ForKey();
 
-			brushSizeStepper.FormatString = "{0}px";
-			brushSizeStepper.MinValue = 1;
-			brushSizeStepper.MaxValue = 250;
-			brushSizeStepper.ValueChanded += (sender, e) => {
-				brushSizeSlider.IntValue = brushSizeStepper.Value;
-				tool.BrushSize = brushSizeStepper.Value;
-			};
-			brushSizeSlider.Activated += (sender, e) => brushSizeStepper.Value = brushSizeSlider.IntValue;
-
-			featherStepper.FormatString = "{0}%";
-			featherStepper.MinValue = 0;
-			featherStepper.MaxValue = 100;
-			featherStepper.ValueChanded += (sender, e) => {
-				featherSlider.IntValue = featherStepper.Value;
-				tool.Feather = featherStepper.Value;
-			};
-			featherSlider.Activated += (sender, e) => featherStepper.Value = featherSlider.IntValue;
+			Join(brushSizeStepper, brushSizeSlider, "{0}px", 1, 250, size => tool.BrushSize = size);
+			Join(featherStepper, featherSlider, "{0}%", 0, 100, feather => tool.Feather = feather);
 
 			alignedSwitch.IsOn = tool.IsAligned;
 			alignedSwitch.Switched += (sender, isOn) => tool.IsAligned = isOn;
@@ -77,6 +62,18 @@ namespace PhotoEraser.Mac
 
 			brushSizeStepper.Value = 30;
 			featherStepper.Value = 50;
+		}
+
+		static void Join(PERStepper stepper, PERSlider slider, string format, int min, int max, Action<int> setTool)
+		{
+			stepper.FormatString = format;
+			stepper.MinValue = min;
+			stepper.MaxValue = max;
+			stepper.ValueChanded += (sender, e) => {
+				slider.IntValue = stepper.Value;
+				setTool(stepper.Value);
+			};
+			slider.Activated += (sender, e) => stepper.Value = slider.IntValue;
 		}
 
 		[Outlet]
