@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using AppKit;
 using Foundation;
 using Xunit;
@@ -38,18 +37,15 @@ namespace PhotoEraser.Mac.Tests
 				RedirectStandardOutput = true,
 			};
 			start.Environment["HOME"] = App.NewFolder();
-			var printed = new StringBuilder();
 			using (var process = Process.Start(start)) {
-				process.OutputDataReceived += (sender, e) => { lock (printed) printed.AppendLine(e.Data); };
-				process.BeginOutputReadLine();
-				for (int i = 0; i < 200 && !printed.ToString().Contains("Window: solneVo Photo Eraser"); i++)
-					System.Threading.Thread.Sleep(100);
 				process.StandardInput.WriteLine("Homepage");
 				process.StandardInput.Close();
+				var printed = process.StandardOutput.ReadToEnd();
 				Assert.True(process.WaitForExit(20000));
 				Assert.Equal(0, process.ExitCode);
+				Assert.Contains("Window: solneVo Photo Eraser", printed);
+				Assert.Contains("Open: https://www.example.com/", printed);
 			}
-			Assert.Contains("Open: https://www.example.com/", printed.ToString());
 		}
 
 		[Fact]

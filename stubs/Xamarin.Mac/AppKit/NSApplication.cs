@@ -70,7 +70,9 @@ namespace AppKit
 		{
 			ConsoleInput.StartPump ();
 			while (!terminated) {
-				NSRunLoop.RunOnce (TimeSpan.FromMilliseconds (50));
+				// Like a user who waits for the app, typed lines wait while a timer is due, the splash's say.
+				if (NSRunLoop.RunOnce (TimeSpan.FromMilliseconds (50)) || NSRunLoop.HasTimers)
+					continue;
 				if (ConsoleInput.TryTake (out var line, out var ended))
 					TheUser.Choose (line, KeyWindow, withMenus: true);
 				else if (ended) {

@@ -51,6 +51,13 @@ namespace Foundation
 			}
 		}
 
+		internal static bool HasTimers {
+			get {
+				lock (gate)
+					return timers.Count > 0;
+			}
+		}
+
 		internal static void InvokeOnMain (Action action, bool wait)
 		{
 			var thread = Thread.CurrentThread.ManagedThreadId;
