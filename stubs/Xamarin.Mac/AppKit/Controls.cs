@@ -127,16 +127,11 @@ namespace AppKit
 		{
 			if (!Enabled)
 				return;
-			NSEvent.MouseEvent (NSEventType.LeftMouseUp, CGPoint.Empty, 0, 0, 0, null, 0, 1, 0);
+			Selectors.Click ();
 			SendAction ();
 		}
 
-		internal void SendAction ()
-		{
-			Activated?.Invoke (this, EventArgs.Empty);
-			if (Action != null)
-				Selectors.Send (Target, Action, this);
-		}
+		internal void SendAction () => Selectors.Send (this, Activated, Target, Action);
 	}
 
 	public class NSButton : NSControl
@@ -356,7 +351,7 @@ namespace AppKit
 			var item = items [(int)index];
 			if (!item.Enabled)
 				return;
-			NSEvent.MouseEvent (NSEventType.LeftMouseUp, CGPoint.Empty, 0, 0, 0, null, 0, 1, 0);
+			Selectors.Click ();
 			PopUp?.SelectItem (item);
 			if (PopUp != null && !item.HasAction)
 				PopUp.SendAction ();
@@ -398,12 +393,7 @@ namespace AppKit
 
 		internal bool HasAction => Activated != null || Action != null;
 
-		internal void Perform ()
-		{
-			Activated?.Invoke (this, EventArgs.Empty);
-			if (Action != null)
-				Selectors.Send (Target, Action, this);
-		}
+		internal void Perform () => Selectors.Send (this, Activated, Target, Action);
 	}
 
 	public class NSToolbar : NSObject

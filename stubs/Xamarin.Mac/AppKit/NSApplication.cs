@@ -230,6 +230,17 @@ namespace AppKit
 	/// <summary>Sends Objective-C style actions to the methods exported under their selectors.</summary>
 	static class Selectors
 	{
+		/// <summary>A click ends with the mouse up: that is the event being handled while its action is sent.</summary>
+		internal static void Click () => NSEvent.MouseEvent (NSEventType.LeftMouseUp, CGPoint.Empty, 0, 0, 0, null, 0, 1, 0);
+
+		/// <summary>A control's or menu item's action: its Activated handlers, then its nib action.</summary>
+		internal static void Send (NSObject sender, EventHandler activated, NSObject target, string action)
+		{
+			activated?.Invoke (sender, EventArgs.Empty);
+			if (action != null)
+				Send (target, action, sender);
+		}
+
 		internal static object Send (NSObject target, string selector, NSObject sender)
 		{
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
