@@ -161,7 +161,6 @@ namespace AppKit
 			set => Cell.State = value;
 		}
 
-
 		public string KeyEquivalent { get; set; } = "";
 		public NSEventModifierMask KeyEquivalentModifierMask { get; set; }
 		public bool ShowsBorderOnlyWhileMouseInside { get; set; }
