@@ -228,7 +228,7 @@ namespace PhotoEraser.Mac
 			// last. Only valid while the back list holds two or more entries, which updateButtons
 			// enforces.
 			var filePath = navigationBackList.Last ();
-			navigationBackList.Remove (filePath);
+			navigationBackList.RemoveAt (navigationBackList.Count - 1);
 			navigationForwardList.Add (filePath);
 			updateButtons (navigationBackList.Last ());
 			showFilesForPath (navigationBackList.Last ());
@@ -237,7 +237,7 @@ namespace PhotoEraser.Mac
 		void fileForwardPressed (object sender, EventArgs e)
 		{
 			var filePath = navigationForwardList.Last ();
-			navigationForwardList.Remove (filePath);
+			navigationForwardList.RemoveAt (navigationForwardList.Count - 1);
 			navigationBackList.Add (filePath);
 			updateButtons (filePath);
 			showFilesForPath (filePath);

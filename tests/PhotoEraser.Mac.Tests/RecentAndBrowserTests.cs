@@ -190,12 +190,14 @@ namespace PhotoEraser.Mac.Tests
 		}
 
 		[Fact]
-		public void BackAndForwardAreOnOnlyWhereThereIsSomewhereToGoAndUpIsOffAtTheRoot()
+		public void BackAndForwardRetraceTheHistoryWithAFolderInItTwiceAndAreOnOnlyWhereThereIsSomewhereToGoAndUpIsOffAtTheRoot()
 		{
 			var folder = App.NewFolder();
 			var inner = Path.Combine(folder, "inner");
 			Directory.CreateDirectory(inner);
-			App.Open(App.Picture(Path.Combine(inner, "deep.png"), 40, 30));
+			var deep = App.Picture(Path.Combine(inner, "deep.png"), 40, 30);
+			App.Open(App.Picture(Path.Combine(folder, "top.png"), 40, 30));
+			App.Open(deep);
 			var path = App.Find<PasteTextField>(Browser.View);
 			NSButton back = App.Button(Browser.View, "Back"), forward = App.Button(Browser.View, "Forward"), up = App.Button(Browser.View, "Up");
 
@@ -208,6 +210,17 @@ namespace PhotoEraser.Mac.Tests
 			Assert.True(forward.Enabled);
 			forward.PerformClick(null);
 			Assert.Equal(folder, path.StringValue);
+			Assert.False(forward.Enabled);
+
+			App.Open(deep);
+			foreach (var shown in new[] { folder, inner, folder }) {
+				back.PerformClick(null);
+				Assert.Equal(shown, path.StringValue);
+			}
+			foreach (var shown in new[] { inner, folder, inner }) {
+				forward.PerformClick(null);
+				Assert.Equal(shown, path.StringValue);
+			}
 			Assert.False(forward.Enabled);
 
 			while (path.StringValue != "/")
