@@ -544,6 +544,8 @@ namespace PhotoEraser.Mac {
 
 		partial void checkForUpdatesTapped (NSObject sender)
 		{
+			if (PERConstants.sharedObject().brand == PERConstants.Brand.PHOTOERASER)
+				ActivationHelper.sharedObject().updateEraserM();
 		}
 
 		partial void homePageTapped (NSObject sender)

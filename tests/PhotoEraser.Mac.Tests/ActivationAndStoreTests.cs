@@ -69,10 +69,12 @@ namespace PhotoEraser.Mac.Tests
 			App.Home();
 			PERConstants.sharedObject().brand = PERConstants.Brand.PHOTOERASER;
 
-			Assert.Contains("Launch: ", App.Answer("", () => App.Menu("Activate")));
-			Assert.Equal(1, ActivationStatus());
-			Assert.Contains("Launch: ", App.Answer("", () => App.Menu("Check for Updates...")));
-			Assert.Equal(3, ActivationStatus());
+			foreach (Action checkForUpdates in new Action[] { () => App.Menu("Check for Updates..."), () => App.Popup("Check for Updates") }) {
+				Assert.Contains("Launch: ", App.Answer("", () => App.Menu("Activate")));
+				Assert.Equal(1, ActivationStatus());
+				Assert.Contains("Launch: ", App.Answer("", checkForUpdates));
+				Assert.Equal(3, ActivationStatus());
+			}
 
 			App.MenuItem("Activate").Hidden = true;
 			NSApplication.SharedApplication.Deactivate();
