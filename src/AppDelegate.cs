@@ -137,13 +137,13 @@ namespace PhotoEraser.Mac
 
         public override NSApplicationTerminateReply ApplicationShouldTerminate(NSApplication sender)
         {
-            // Cancel and No quit at once; Yes and Error return to the editor and do not quit. Any
-            // other result quits.
-            switch (mainWindowController.Window.ShouldSaveModifiedImage())
+            // No quits at once; Cancel, Yes and Error return to the editor and do not quit. Any
+            // other result, or no main window yet, quits.
+            switch (mainWindowController?.Window.ShouldSaveModifiedImage())
             {
-                case MainWindow.ShouldSaveResult.CanceledSave:
                 case MainWindow.ShouldSaveResult.NoNeedToSave:                    // Revert(close), then Close.
                     return NSApplicationTerminateReply.Now;
+                case MainWindow.ShouldSaveResult.CanceledSave:
                 case MainWindow.ShouldSaveResult.SuccefullySaved:
                 case MainWindow.ShouldSaveResult.FailedToSave:                 // Back to Editor.
                     return NSApplicationTerminateReply.Cancel;

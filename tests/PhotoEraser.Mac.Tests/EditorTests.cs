@@ -182,7 +182,8 @@ namespace PhotoEraser.Mac.Tests
 			App.Answer("Save\n\n", () => App.Menu("Quit Photo Eraser"));
 			Assert.Equal(0, quits);
 			App.Answer("Cancel\n", () => App.Menu("Quit Photo Eraser"));
-			Assert.Equal(1, quits);
+			Assert.Equal(0, quits);
+			Assert.True(App.Canvas.IsModified);
 
 			App.Answer("Save\nkept.png\n" + other + "\n", () => App.Menu("Open..."));
 			Assert.True(File.Exists(Path.Combine(folder, "kept.png")));

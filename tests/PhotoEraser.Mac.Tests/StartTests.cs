@@ -20,6 +20,8 @@ namespace PhotoEraser.Mac.Tests
 			Assert.Contains("Window: Photo Eraser", App.SplashOutput);
 			Assert.False(App.MenusEnabledDuringSplash);
 			Assert.DoesNotContain(NSApplication.SharedApplication.Windows, w => w is PERSplashWindow && w.IsVisible);
+			// A quit from the Dock before the splash ends finds no main window and nothing to save.
+			Assert.Equal(NSApplicationTerminateReply.Now, new AppDelegate().ApplicationShouldTerminate(NSApplication.SharedApplication));
 			App.Home();
 			Assert.Equal("solneVo Photo Eraser", App.Window.Title);
 			Assert.False(HomeScreen.Hidden);
