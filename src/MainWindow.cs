@@ -502,9 +502,7 @@ namespace PhotoEraser.Mac {
 			}
 		}
 		void HideShowRightPanel(bool shouldHide) {
-			// Flips Hidden on every call, regardless of shouldHide. Only the width constant
-			// follows the argument.
-			_rightPanelView.Hidden=!_rightPanelView.Hidden;
+			_rightPanelView.Hidden=shouldHide;
 			if (shouldHide) {
 				_rightPanelWidthConstraint.Constant=0;
 			} else {

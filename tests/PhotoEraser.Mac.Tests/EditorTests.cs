@@ -205,6 +205,14 @@ namespace PhotoEraser.Mac.Tests
 			Assert.True(RightPanel.Hidden);
 			toggles[1].PerformClick(null);
 			Assert.False(RightPanel.Hidden);
+			// The window's own right-panel button, first of its editor layer's buttons, shows the
+			// panel the bar hid; the bar's toggle, left off, then asks to show a shown panel.
+			var panelButton = App.Window.ContentView.Subviews[0].Subviews.OfType<NSButton>().First();
+			toggles[1].PerformClick(null);
+			panelButton.PerformClick(null);
+			Assert.False(RightPanel.Hidden);
+			toggles[1].PerformClick(null);
+			Assert.False(RightPanel.Hidden);
 
 			toggles[0].PerformClick(null);
 			Assert.False(App.Window._editorViewController.IsBottomPanelVisible);
