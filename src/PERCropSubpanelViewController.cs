@@ -90,11 +90,11 @@ namespace PhotoEraser.Mac
             switchPortraitOrientation.IsOn = true;
             switchPortraitOrientation.Switched += (object sender, bool e) => {
                 switchLandscapeOrientation.IsOn = !e;
-				CropOrientation = CropOrientation.Portrait;
+				CropOrientation = e ? CropOrientation.Portrait : CropOrientation.Landscape;
             };
             switchLandscapeOrientation.Switched += (object sender, bool e) => {
                 switchPortraitOrientation.IsOn = !e;
-				CropOrientation = CropOrientation.Landscape;
+				CropOrientation = e ? CropOrientation.Landscape : CropOrientation.Portrait;
             };
 
 

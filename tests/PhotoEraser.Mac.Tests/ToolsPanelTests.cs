@@ -141,6 +141,10 @@ namespace PhotoEraser.Mac.Tests
 			App.Button(CropPanel, "Portrait").PerformClick(null);
 			Assert.Equal("9:16", App.Find<NSPopUpButton>(CropPanel).SelectedItem.Title);
 			Assert.Equal(9 / 16.0, CropRatio((0, 0), (320, 300)), 2);
+			App.Button(CropPanel, "Portrait").PerformClick(null);
+			Assert.Equal("16:9", App.Find<NSPopUpButton>(CropPanel).SelectedItem.Title);
+			App.Button(CropPanel, "Landscape").PerformClick(null);
+			Assert.Equal("9:16", App.Find<NSPopUpButton>(CropPanel).SelectedItem.Title);
 
 			Format("Original");
 			Assert.Equal(4 / 3.0, CropRatio((390, 290), (190, 90)), 2);
