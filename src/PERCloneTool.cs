@@ -150,6 +150,9 @@ namespace PhotoEraser.Mac
         
         public override void MouseDragged(CGPoint point)
         {
+            // A drag during the click that only set the source has no paint origin yet.
+            if (_cloneMouseDownOrigin.IsEmpty)
+                return;
             clone (point);
         }
         
@@ -218,9 +221,9 @@ namespace PhotoEraser.Mac
                     strokeSize = size;
                 }
 
-                // Compares the unscaled feathered size with the scaled stroke width, so the larger
-                // of the two decides the cursor image size and hotspot.
-                if (_feathredBrushSize < strokeSize.Width) 
+                // The larger of the scaled feathered size and stroke width decides the cursor image
+                // size and hotspot.
+                if (featheredSize.Width < strokeSize.Width) 
                 {
                     stokePoint = new CGPoint(strokeSize.Width / 2, strokeSize.Height / 2);
                     cursorSize = strokeSize;

@@ -175,7 +175,7 @@ namespace PhotoEraser.Mac.Tests
 			App.Button(ClonePanel, "Reset Source").PerformClick(null);
 			Assert.Equal(CGPoint.Empty, tool.SourceOrigin);
 			var before = App.Pixels(App.Canvas.Image);
-			App.Drag((150, 160));
+			App.Drag((150, 160), (20, 20));
 			Assert.Equal(new CGPoint(150, 160), tool.SourceOrigin);
 			Assert.Equal(before, App.Pixels(App.Canvas.Image));
 		}
