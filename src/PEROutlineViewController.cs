@@ -127,9 +127,11 @@ namespace PhotoEraser.Mac
 
 			for (nint i = 0; i < PERRightPanelOutlineView.RowCount; i++)
 			{
-				var header = (HeaderDataSourceTemplate)PERRightPanelOutlineView.ItemAtRow(i);
+				// An open section's child row stands among the headers here, as nothing is
+				// collapsed before the cloning header is found.
+				var header = PERRightPanelOutlineView.ItemAtRow(i) as HeaderDataSourceTemplate;
 
-				if (header.headerTitle.Equals(LocalizationExtensions.ForKey("CLONING TOOL")))
+				if (header != null && header.headerTitle.Equals(LocalizationExtensions.ForKey("CLONING TOOL")))
 				{
 					select = header;
 					break;
@@ -204,26 +206,25 @@ namespace PhotoEraser.Mac
 				}
 				else if (item.GetType() == typeof(NSString))
 				{
-					// Child items carry the localized header title, yet these cases compare
-					// against the untranslated keys, so they match only where the translation
-					// equals the key.
+					// Child items carry the localized header title, so the cases compare against
+					// the keys' translations.
 					string subview = (NSString)item;
 
 					switch (subview)
 					{
-						case "CROP":
+						case var crop when crop == LocalizationExtensions.ForKey("CROP"):
 							var cropview = PERCropSubpanelViewController.sharedObject();
 							cropview.SetFrame(new CGRect(0, 0, PERConstants.sharedObject().RIGHT_PANEL_WIDTH, cropSubviewHeight));
 							viewForHeader = cropview.View;
 							PERImageDrawingView.sharedObject().SelectedTool = PERImageDrawingView.sharedObject().CropTool;
 							break;
-						case "SELECT & ERASE":
+						case var select when select == LocalizationExtensions.ForKey("SELECT & ERASE"):
 							var selectview = PERSelectEraseSubpanelViewController.sharedObject();
 							selectview.SetFrame(new CGRect(0, 0, PERConstants.sharedObject().RIGHT_PANEL_WIDTH, selectErraseSubviewHeight));
 							viewForHeader = selectview.View;
 							PERImageDrawingView.sharedObject().SelectedTool = PERImageDrawingView.sharedObject().SelectAndEraseTool;
 							break;
-						case "CLONING TOOL":
+						case var cloning when cloning == LocalizationExtensions.ForKey("CLONING TOOL"):
 							var cloningview = PERCloneSubViewController.sharedObject();
 							cloningview.SetFrame(new CGRect(0, 0, PERConstants.sharedObject().RIGHT_PANEL_WIDTH, clonningSubviewHeight));
 							viewForHeader = cloningview.View;
@@ -262,6 +263,7 @@ namespace PhotoEraser.Mac
 						outlineView.CollapseItem(outlineView.ItemAtRow(2));
 						((HeaderDataSourceTemplate)outlineView.ItemAtRow(0)).isOpen = !b;
 						((HeaderDataSourceTemplate)outlineView.ItemAtRow(1)).isOpen = false;
+						((HeaderDataSourceTemplate)outlineView.ItemAtRow(2)).isOpen = false;
 						if (!b)
 						{
 							outlineView.ExpandItem(outlineView.ItemAtRow(0));
@@ -376,13 +378,13 @@ namespace PhotoEraser.Mac
 					string subview = (NSString)item;
 					switch (subview)
 					{
-						case "CROP":
+						case var crop when crop == LocalizationExtensions.ForKey("CROP"):
 							height = cropSubviewHeight;
 							break;
-						case "SELECT & ERASE":
+						case var select when select == LocalizationExtensions.ForKey("SELECT & ERASE"):
 							height = PERSelectEraseSubpanelViewController.CurrentViewHeight;
 							break;
-						case "CLONING TOOL":
+						case var cloning when cloning == LocalizationExtensions.ForKey("CLONING TOOL"):
 							height = clonningSubviewHeight;
 							break;
 						default:
