@@ -47,7 +47,7 @@ namespace PhotoEraser.Mac
 			constants = PERConstants.sharedObject ();
 			var image = objects.Image;
 			// With no image loaded, zoomview stays null and the slider is left unset; sliderMoved
-			// then has no view to update.
+			// then has no view to update and does nothing.
 			if (image != null) {
 				zoomview = new PERZoomControlView (image);
 				zoomview.Frame = new CGRect (0, 0, percentageImageView.Frame.Width, percentageImageView.Frame.Height);
@@ -76,12 +76,13 @@ namespace PhotoEraser.Mac
 		{
 			// The slider value is used directly as the zoom scale, so the slider's min and max set
 			// in the XIB are the zoom limits.
-			zoomview.ZoomScale = percentageSlider.FloatValue;
+			if (zoomview != null)
+				zoomview.ZoomScale = percentageSlider.FloatValue;
 		}
 
 		/// <summary>
 		/// Picks the output format from the path's extension, ignoring case. An extension not
-		/// listed here, including ".jpg", yields no destination and returns empty data.
+		/// listed here yields no destination and returns empty data.
 		/// </summary>
 		NSData convertImageToType (CGImage image, string url)
 		{
@@ -91,7 +92,7 @@ namespace PhotoEraser.Mac
 				destination = CGImageDestination.Create (data, UTType.PNG, 1);
 			} else if (url.EndsWith (".gif", StringComparison.OrdinalIgnoreCase)) {
 				destination = CGImageDestination.Create (data, UTType.GIF, 1);
-			} else if (url.EndsWith (".jpeg", StringComparison.OrdinalIgnoreCase)) {
+			} else if (url.EndsWith (".jpeg", StringComparison.OrdinalIgnoreCase) || url.EndsWith (".jpg", StringComparison.OrdinalIgnoreCase)) {
 				destination = CGImageDestination.Create (data, UTType.JPEG, 1);
 			} else if (url.EndsWith (".jpeg2000", StringComparison.OrdinalIgnoreCase)) {
 				destination = CGImageDestination.Create (data, UTType.JPEG2000, 1);
