@@ -27,7 +27,9 @@ namespace PhotoEraser.Mac
 		public override void AwakeFromNib()
 		{
 			base.AwakeFromNib();
-			Initialize();
+			// The handle constructor has already run Initialize for a view from a nib.
+			if (progressIndicator == null)
+				Initialize();
 		}
 
 		// Shared initialization code

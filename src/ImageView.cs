@@ -32,8 +32,9 @@ namespace PhotoEraser.Mac
 		public override void AwakeFromNib()
 		{
 			base.AwakeFromNib();
-			// Initialize runs again here after the constructor, adding another subview.
-			Initialize();
+			// The constructor has already run Initialize; a second one would add another subview.
+			if (_internalView == null)
+				Initialize();
 
 		}
 
@@ -59,9 +60,8 @@ namespace PhotoEraser.Mac
 				CATransaction.Begin ();
 				// Turns off implicit animations so a new image appears at once.
 				CATransaction.DisableActions = true;
-				// The base image is not set, so the getter returns what the base view holds, not
-				// this value.
-				_internalView.Layer.Contents = value.CGImage;
+				base.Image = value;
+				_internalView.Layer.Contents = value?.CGImage;
 				_internalView.Layer.ContentsGravity = CALayer.GravityResizeAspectFill;
 				CATransaction.Commit ();
 			}
