@@ -42,7 +42,7 @@ namespace PhotoEraser.Mac
 			int padding = 2;
 			int minSize = 50;
 			base.DrawRect (dirtyRect);
-			var rect = new CGRect(dirtyRect.X + padding, dirtyRect.Y + padding, dirtyRect.Width - padding * 2, dirtyRect.Height - padding * 2);
+			var rect = new CGRect(Bounds.X + padding, Bounds.Y + padding, Bounds.Width - padding * 2, Bounds.Height - padding * 2);
 			// Skips drawing only when the inset rect is both shorter than 50 points and not
 			// square.
 			if (rect.Height < minSize && rect.Width != rect.Height) {
@@ -57,8 +57,7 @@ namespace PhotoEraser.Mac
 
 			Console.WriteLine ("circle Rect: X= {0}, Y={1}, Width={2}, Height={3}", rect.X, rect.Y, rect.Width, rect.Height);
 
-			// The oval is inscribed in the dirty rect inset by 2 points, so a partial redraw draws
-			// a smaller oval.
+			// The oval is inscribed in the bounds inset by 2 points, whatever part is redrawn.
 			circle.AppendPathWithOvalInRect (rect);
 			circle.LineWidth = 2;
 

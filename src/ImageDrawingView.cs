@@ -48,7 +48,7 @@ namespace PhotoEraser.Mac {
             DisplayingImageModel.Instance.AngleChanged += (_, angle) =>
             {
                 this.Angle = angle;
-                        
+                this.NeedsDisplay = true;
             };
 
 
