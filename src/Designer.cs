@@ -22,9 +22,6 @@ namespace PhotoEraser.Mac
 		[Outlet]
 		AppKit.NSButton privacyLinkButton { get; set; }
 		
-		/// <summary>
-		/// Releases only four outlets; linkButton and privacyLinkButton are not disposed here.
-		/// </summary>
 		void ReleaseDesignerOutlets ()
 		{
 			if (applicationImage != null) {
@@ -45,6 +42,16 @@ namespace PhotoEraser.Mac
 			if (closeButton != null) {
 				closeButton.Dispose ();
 				closeButton = null;
+			}
+
+			if (linkButton != null) {
+				linkButton.Dispose ();
+				linkButton = null;
+			}
+
+			if (privacyLinkButton != null) {
+				privacyLinkButton.Dispose ();
+				privacyLinkButton = null;
 			}
 		}
 	}
