@@ -44,7 +44,7 @@ namespace PhotoEraser.Mac
 			NSTimer.CreateScheduledTimer(TimeSpan.FromSeconds (.1), (NSTimer a) => {
 				var appDelegate = (AppDelegate)NSApplication.SharedApplication.Delegate;
 				mainWindow = (MainWindow)Window;
-				cursorView = mainWindow._editorViewController.selectEraseView._internalSelectEraseController.cursorView;
+				cursorView = mainWindow?._editorViewController.selectEraseView._internalSelectEraseController.cursorView;
 			});
 		}
         #endregion
@@ -78,40 +78,48 @@ namespace PhotoEraser.Mac
             AddTrackingArea(_trackingArea);
         }
 
+        // Until the timer finds the cursor view, or while the view has no window, events are
+        // dropped.
         public override void MouseEntered(NSEvent theEvent)
         {
+            if (cursorView == null)
+                return;
             AddCursorRect(Bounds, cursorView.Cursor);
             cursorView.MouseEntered(theEvent);
         }
 
         public override void MouseDragged(NSEvent theEvent)
         {
-            cursorView.MouseDragged(theEvent);
+            cursorView?.MouseDragged(theEvent);
         }
 
         public override void MouseMoved(NSEvent theEvent)
         {
-            cursorView.MouseMoved(theEvent);
+            cursorView?.MouseMoved(theEvent);
         }
 
         public override void MouseExited(NSEvent theEvent)
         {
+            if (cursorView == null)
+                return;
             RemoveCursorRect(Bounds, cursorView.Cursor);
             cursorView.MouseExited(theEvent);
         }
 
         public override void MouseDown(NSEvent theEvent)
         {
-            cursorView.MouseDown(theEvent);
+            cursorView?.MouseDown(theEvent);
         }
 
         public override void MouseUp(NSEvent theEvent)
         {
-            cursorView.MouseUp(theEvent);
+            cursorView?.MouseUp(theEvent);
         }
 
 		public override void MagnifyWithEvent (NSEvent theEvent)
 		{
+			if (cursorView == null)
+				return;
 			RemoveCursorRect(Bounds, cursorView.Cursor);
 			cursorView.MagnifyWithEvent (theEvent);
 			AddCursorRect (Bounds, cursorView.Cursor);
