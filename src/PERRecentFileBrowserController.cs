@@ -169,7 +169,7 @@ namespace PhotoEraser.Mac
 					InvokeOnMainThread (() => {
 
 				        NSUrl url = new NSUrl (selectedFile.filePath);
-				        string filePath = url.RelativePath;
+				        string filePath = PreviewHelper.sharedInstance ().pathWithThumbPath (url.RelativePath);
 			            bool filePathExist = File.Exists (filePath);
 
 			            if (filePathExist) {

@@ -88,9 +88,8 @@ namespace PhotoEraser.Mac.Tests
 			Assert.DoesNotContain(images[5], RecentPaths);
 			Assert.Equal(cap - 1, RecentList.Subviews.Length);
 
-			var thumbPath = ((NSDictionary)PreviewHelper.sharedInstance().recentDict.ObjectForKey(new NSString(images[7]))).ObjectForKey(new NSString("thumbPath")).ToString();
-			File.Delete(thumbPath);
 			App.Home();
+			File.Delete(images[7]);
 			var printed = App.Answer("Ok\n", () => {
 				RecentList.SelectionIndexes = NSIndexSet.FromIndex(Array.IndexOf(RecentPaths, images[7]));
 				App.Run(0.2);
