@@ -198,9 +198,9 @@ namespace PhotoEraser.Mac
 					//Entry already exists. Just load the image.
 					var thumbPath = thumbDict.ObjectForKey(new NSString("thumbPath")) as NSString;
 
-					var thumbUrl = new NSUrl(pathString, false);
+					var thumbUrl = new NSUrl(thumbPath, false);
 
-					// Checks and loads the source photo itself, not the stored thumbnail file.
+					// Checks the source photo and loads the stored thumbnail file.
 					if (NSFileManager.DefaultManager.IsReadableFile(pathString))
 					{
 						var thumbImage = new NSImage(thumbUrl);

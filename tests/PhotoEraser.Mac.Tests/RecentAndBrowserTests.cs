@@ -30,7 +30,7 @@ namespace PhotoEraser.Mac.Tests
 
 			var item = RecentItem(0);
 			Assert.Equal("second.png", item.FileName);
-			Assert.Equal(new CGSize(320, 240), item.Icon.Size);
+			Assert.Equal(new CGSize(300, 225), item.Icon.Size);
 			foreach (var info in new[] { "Folder: " + second, "Format: PNG image", "Dimensions: 320 x 240 px", "File Size: " })
 				Assert.Contains(info, item.FileInfo.Value);
 			Assert.Equal("first.png", RecentItem(1).FileName);
