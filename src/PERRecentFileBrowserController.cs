@@ -112,8 +112,8 @@ namespace PhotoEraser.Mac
 		void deleteRecentFileNotification(NSNotification notification) 
 		{
 			string filePath =  notification.Object.ToString();
-			// Turns a file URL string into a plain path; percent-escapes are left as they are.
-			filePath = filePath.Replace ("file://", "");
+			// Turns a file URL string into a plain path, undoing its percent-escapes.
+			filePath = Uri.UnescapeDataString (filePath.Replace ("file://", ""));
 
 			deleteFileFromRecentFilesArray (filePath);
 		}

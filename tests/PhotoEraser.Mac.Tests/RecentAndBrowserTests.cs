@@ -97,6 +97,11 @@ namespace PhotoEraser.Mac.Tests
 			Assert.Contains("could not be opened", printed);
 			Assert.DoesNotContain(images[7], RecentPaths);
 			Assert.DoesNotContain("image7.png", Enumerable.Range(0, RecentList.Subviews.Length).Select(i => RecentItem(i).FileName));
+
+			var spaced = App.Picture(Path.Combine(folder, "a café.png"), 40, 30);
+			App.Open(spaced);
+			NSNotificationCenter.DefaultCenter.PostNotificationName(RecentFileBrowserModel.kDeleteFromRecentFilesArrayNotification, new NSString("file://" + spaced).CreateStringByAddingPercentEscapes(NSStringEncoding.UTF8));
+			Assert.DoesNotContain(spaced, RecentPaths);
 		}
 
 		[Fact]
