@@ -119,7 +119,7 @@ public class BookmarkManager
         {
             foreach (NSString _path in folderBrowsePaths)
             {
-                if (filePath.HasPrefix(_path))
+                if (new NSString(filePath + "/").HasPrefix(new NSString(_path + "/")))
                 {
                     hasCoveringKey = true;
                     break;
@@ -144,7 +144,7 @@ public class BookmarkManager
 
                 foreach (NSString path in _folderBrowsePaths)
                 {
-                    if (path.HasPrefix(filePath))
+                    if (new NSString(path + "/").HasPrefix(new NSString(filePath + "/")))
                     {
                         removedKeys.Add(path);
                     }
@@ -164,7 +164,7 @@ public class BookmarkManager
                 var bookmarkKeys = _bookmarkURLs.Keys;
                 foreach (NSString key in bookmarkKeys)
                 {
-                    if (key.HasPrefix(filePath))
+                    if (new NSString(key + "/").HasPrefix(new NSString(filePath + "/")))
                     {
                         removedKeys.Add(key);
                     }
@@ -207,7 +207,7 @@ public class BookmarkManager
         var keys = _bookmarkURLs.Keys;
         foreach (NSString key in keys)
         {
-            if (filePath2.DeleteLastPathComponent().HasPrefix(key))
+            if (new NSString(filePath2.DeleteLastPathComponent() + "/").HasPrefix(new NSString(key + "/")))
             {
                 return true;
             }

@@ -90,8 +90,11 @@ namespace PhotoEraser.Mac.Tests
 			var folder = App.NewFolder();
 			var inside = App.Picture(Path.Combine(folder, "inside.png"), 40, 30);
 			var outside = App.Picture(Path.Combine(App.NewFolder(), "outside.png"), 40, 30);
+			var siblings = new[] { folder + " 2", folder + " 3" };
+			var siblingImages = siblings.Select(sibling => App.Picture(Path.Combine(Directory.CreateDirectory(sibling).FullName, "sibling.png"), 40, 30)).ToArray();
 			App.Home();
 
+			App.Answer(siblings[0] + "\n", () => App.Menu("Open..."));
 			App.Answer(folder + "\n", () => App.Menu("Open..."));
 			Assert.Equal(inside, App.Canvas.FilePath.Path);
 			Assert.True(App.Window._editorViewController.IsBottomPanelVisible);
@@ -99,6 +102,11 @@ namespace PhotoEraser.Mac.Tests
 			Assert.False(App.Window._editorViewController.IsBottomPanelVisible);
 			App.Open(inside);
 			Assert.True(App.Window._editorViewController.IsBottomPanelVisible);
+			App.Answer(siblings[1] + "\n", () => App.Menu("Open..."));
+			foreach (var image in siblingImages) {
+				App.Open(image);
+				Assert.True(App.Window._editorViewController.IsBottomPanelVisible);
+			}
 
 			var browser = new FileBrowserViewController().View;
 			Assert.True(new[] { "Back", "Forward", "Up" }.All(title => App.Button(browser, title).Hidden));
