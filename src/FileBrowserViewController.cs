@@ -278,8 +278,8 @@ namespace PhotoEraser.Mac
 		}
 
 		/// <summary>
-		/// The folder is recorded in history only when a file path is also given; plain folder
-		/// views leave FolderPath unchanged.
+		/// The folder is recorded in history only when a file path is also given; a plain folder
+		/// view becomes the current folder without a history entry.
 		/// </summary>
 		public void setSelectedFile (string folderPath, string filePath = null)
 		{
@@ -331,6 +331,7 @@ namespace PhotoEraser.Mac
 							_fileArray.Add (fileModal);
 						}
 					}
+					_folderPath = folderPath;
 					addToFavButton.State = PERSettings.SharedInstance.isFavorite(folderPath) ? NSCellStateValue.On : NSCellStateValue.Off;
 					WillChangeValue ("fileArray");
 					View.fileArrayController.Content = _fileArray;

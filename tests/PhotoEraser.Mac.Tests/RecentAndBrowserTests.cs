@@ -165,7 +165,7 @@ namespace PhotoEraser.Mac.Tests
 			Assert.Equal("other.png", Shown.Single().fileName);
 			path.StringValue = Path.Combine(other, "missing");
 			path.PerformClick(null);
-			Assert.Equal(folder, path.StringValue);
+			Assert.Equal(other, path.StringValue);
 
 			NSPasteboard.GeneralPasteboard.SetStringForType(other, NSPasteboard.NSPasteboardTypeString);
 			Assert.True(path.PerformKeyEquivalent(NSEvent.KeyEvent(NSEventType.KeyDown, CGPoint.Empty, NSEventModifierMask.CommandKeyMask, 0, 0, null, "v", "v", false, 9)));
@@ -184,6 +184,9 @@ namespace PhotoEraser.Mac.Tests
 			favourite.PerformClick(null);
 			Assert.False(PERSettings.SharedInstance.isFavorite(other));
 			Assert.DoesNotContain(favourites.Items, i => i.Title == other);
+			App.Answer(Path.Combine(other, "saved.png") + "\n", () => App.Menu("Save"));
+			Assert.Equal(other, path.StringValue);
+			Assert.Contains("saved.png", Shown.Select(m => m.fileName));
 
 			var gone = App.NewFolder();
 			path.StringValue = gone;
