@@ -286,7 +286,6 @@ namespace PhotoEraser.Mac
 			try {
 				if (filePath != null)
 					FolderPath = folderPath;
-				pathLabel.StringValue = folderPath;
 				var ext = new List<string>();
 				ext.Add(".jpg");
 				ext.Add(".JPG");
@@ -332,6 +331,7 @@ namespace PhotoEraser.Mac
 						}
 					}
 					_folderPath = folderPath;
+					pathLabel.StringValue = folderPath;
 					addToFavButton.State = PERSettings.SharedInstance.isFavorite(folderPath) ? NSCellStateValue.On : NSCellStateValue.Off;
 					WillChangeValue ("fileArray");
 					View.fileArrayController.Content = _fileArray;
