@@ -99,9 +99,8 @@ namespace PhotoEraser.Mac
         }
 
         /// <summary>
-        /// Runs each time the controller's View getter is read. Because Clicked is subscribed with
-        /// +=, every call adds another handler to each tab, so a single click can run its handler
-        /// once per earlier call.
+        /// Runs each time the controller's View getter is read. Each tab's handler is taken off
+        /// before it is added, so a click runs it once however often this runs.
         /// </summary>
         public void updateUI()
         {
@@ -112,18 +111,22 @@ namespace PhotoEraser.Mac
             // one tab marked not selectable.
             openTabBtn.isSelectable = false;
             openTabBtn.Title = "Open...".ForKey();
+            openTabBtn.Clicked -= OpenTabBtnClicked;
             openTabBtn.Clicked += OpenTabBtnClicked;
 
             recentTabBtn.isSelectable = true;
             recentTabBtn.Title = "Recent Files".ForKey();
+            recentTabBtn.Clicked -= RecentTabBtnClicked;
             recentTabBtn.Clicked += RecentTabBtnClicked;
 
             tutorialsTabBtn.isSelectable = true;
             tutorialsTabBtn.Title = "Tutorials".ForKey();
+            tutorialsTabBtn.Clicked -= TutorialsTabBtnClicked;
             tutorialsTabBtn.Clicked += TutorialsTabBtnClicked;
 
             helpTabBtn.isSelectable = true;
             helpTabBtn.Title = "Help".ForKey();
+            helpTabBtn.Clicked -= HelpTabBtnClicked;
             helpTabBtn.Clicked += HelpTabBtnClicked;
 
             // Sets up the Recent Files tab as the default pane. The handler ignores sender and e,

@@ -39,8 +39,7 @@ namespace PhotoEraser.Mac
         #endregion
 
         /// <summary>
-        /// Hides the base View property and calls updateUI on every read, which adds the tab click
-        /// handlers again each time.
+        /// Hides the base View property and calls updateUI on every read.
         /// </summary>
         new public PERHomeScreen View
         {
