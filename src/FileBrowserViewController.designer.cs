@@ -92,6 +92,11 @@ namespace PhotoEraser.Mac
 				pathLabel.Dispose ();
 				pathLabel = null;
 			}
+
+			if (pathLeadingConstraint != null) {
+				pathLeadingConstraint.Dispose ();
+				pathLeadingConstraint = null;
+			}
 		}
 	}
 }

@@ -64,6 +64,12 @@ namespace PhotoEraser.Mac
                 bottomContentView = null;
             }
 
+            if (commSupportBtn != null)
+            {
+                commSupportBtn.Dispose();
+                commSupportBtn = null;
+            }
+
             if (helpBtn != null)
             {
                 helpBtn.Dispose();
@@ -122,6 +128,12 @@ namespace PhotoEraser.Mac
             {
                 recentTabBtn.Dispose();
                 recentTabBtn = null;
+            }
+
+            if (techSupportBtn != null)
+            {
+                techSupportBtn.Dispose();
+                techSupportBtn = null;
             }
 
             if (tutorialsTabBtn != null)
