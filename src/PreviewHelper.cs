@@ -301,6 +301,7 @@ namespace PhotoEraser.Mac
 			// Pins the point size to the pixel size so drawing fills the bitmap exactly.
 			imageRepresentation.Size = image.Size;
 
+			var previousContext = NSGraphicsContext.CurrentContext;
 			NSGraphicsContext context = NSGraphicsContext.FromBitmap(imageRepresentation);
 			context.SaveGraphicsState();
 			// Drawing goes to the bitmap only while this context is current.
@@ -311,6 +312,7 @@ namespace PhotoEraser.Mac
 			image.DrawInRect(rect,rect,NSCompositingOperation.Copy,(nfloat)1.0);
 
 			context.RestoreGraphicsState();
+			NSGraphicsContext.CurrentContext = previousContext;
 
 			var imageProperties = new NSDictionary(NSBitmapImageRep.CompressionFactor,
 			                                             new NSNumber(imageCompression),
