@@ -177,9 +177,8 @@ namespace PhotoEraser.Mac
 					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("Folder: ".ForKey (), fontSize, color, NSTextAlignment.Left, "HelveticaNeue-Bold"));
 					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite (originalPath + "\n", fontSize, color, NSTextAlignment.Left, "HelveticaNeue"));
 					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("Format: ".ForKey (), fontSize, color, NSTextAlignment.Left, "HelveticaNeue-Bold"));
-					// Extension without its dot, upper-cased; a path with no extension throws and
-					// gives an empty tooltip.
-					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite (System.IO.Path.GetExtension(originalPath).Remove(0,1).ToUpper() + " image\n", fontSize, color, NSTextAlignment.Left, "HelveticaNeue"));
+					// Extension without its dot, upper-cased; empty for a path with no extension.
+					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite (System.IO.Path.GetExtension(originalPath).TrimStart('.').ToUpper() + " image\n", fontSize, color, NSTextAlignment.Left, "HelveticaNeue"));
 					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("Dimensions: ".ForKey (), fontSize, color, NSTextAlignment.Left, "HelveticaNeue-Bold"));
 					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ((string)dimensionString, fontSize, color, NSTextAlignment.Left, "HelveticaNeue"));
 					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("File Size: ".ForKey (), fontSize, color, NSTextAlignment.Left, "HelveticaNeue-Bold"));
