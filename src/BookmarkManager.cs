@@ -102,6 +102,15 @@ public class BookmarkManager
         return returnedUrl;
     }
 
+    /// <summary>
+    /// True for the folder itself and the paths inside it, not for a sibling whose name begins
+    /// with the folder's name.
+    /// </summary>
+    static bool isPathInFolder(string path, string folder)
+    {
+        return new NSString(path + "/").HasPrefix(new NSString(folder + "/"));
+    }
+
     public void saveBookmarkWithURL(NSUrl fileURL)
     {
         if (!PERConstants.sharedObject().macAppStore)
@@ -119,7 +128,7 @@ public class BookmarkManager
         {
             foreach (NSString _path in folderBrowsePaths)
             {
-                if (new NSString(filePath + "/").HasPrefix(new NSString(_path + "/")))
+                if (isPathInFolder(filePath, _path))
                 {
                     hasCoveringKey = true;
                     break;
@@ -144,7 +153,7 @@ public class BookmarkManager
 
                 foreach (NSString path in _folderBrowsePaths)
                 {
-                    if (new NSString(path + "/").HasPrefix(new NSString(filePath + "/")))
+                    if (isPathInFolder(path, filePath))
                     {
                         removedKeys.Add(path);
                     }
@@ -164,7 +173,7 @@ public class BookmarkManager
                 var bookmarkKeys = _bookmarkURLs.Keys;
                 foreach (NSString key in bookmarkKeys)
                 {
-                    if (new NSString(key + "/").HasPrefix(new NSString(filePath + "/")))
+                    if (isPathInFolder(key, filePath))
                     {
                         removedKeys.Add(key);
                     }
@@ -207,7 +216,7 @@ public class BookmarkManager
         var keys = _bookmarkURLs.Keys;
         foreach (NSString key in keys)
         {
-            if (new NSString(filePath2.DeleteLastPathComponent() + "/").HasPrefix(new NSString(key + "/")))
+            if (isPathInFolder(filePath2.DeleteLastPathComponent(), key))
             {
                 return true;
             }
