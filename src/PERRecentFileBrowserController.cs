@@ -177,12 +177,9 @@ namespace PhotoEraser.Mac
 			            }
 
 			            if (filePathExist) {
-                            // The model holds the thumbnail path; the original image path is
-                            // looked up from it and nothing opens if it is unknown.
-                            string originalPath = PreviewHelper.sharedInstance ().pathWithThumbPath (selectedFile.filePath);
-                            if (originalPath != null) {
-                                ((MainWindow) View.Window).SetSelectedImage (new NSUrl(originalPath, false));
-                            } 
+                            // The model holds the thumbnail path; filePath is the original image
+                            // path looked up from it, and an unknown one never gets here.
+                            ((MainWindow) View.Window).SetSelectedImage (new NSUrl(filePath, false));
 			            } else {
 
 			                NSAlert alert = new NSAlert () {
@@ -197,7 +194,7 @@ namespace PhotoEraser.Mac
 			                // Only the Ok button removes the entry, found by the original path the
 			                // thumbnail stands for.
 			                if (returnModal == (int)NSAlertButtonReturn.First) {
-                                deleteFileFromRecentFilesArray (PreviewHelper.sharedInstance ().pathWithThumbPath (selectedFile.filePath));
+                                deleteFileFromRecentFilesArray (filePath);
 			                }
 
 			            }
