@@ -95,9 +95,9 @@ namespace PhotoEraser.Mac
         private void onShowMenuButtons(NSNotification notification)
         {
             // Object must be an NSNumber; true disables Save and Home, false enables them.
-            var Flag = ((NSNumber)notification.Object).BoolValue;
-            menuButtonSave.Enabled = !Flag;
-            menuButtonHome.Enabled = !Flag;
+            var showMenuButtons = ((NSNumber)notification.Object).BoolValue;
+            menuButtonSave.Enabled = !showMenuButtons;
+            menuButtonHome.Enabled = !showMenuButtons;
         }
 
 		private void onInpaintStarted(NSNotification  notification)

@@ -128,10 +128,10 @@ namespace PhotoEraser.Mac {
 			_mainContentView.TranslatesAutoresizingMaskIntoConstraints = false;
 			_mainWindowConstraints = new NSLayoutConstraint[]
 			{
-				NSLayoutConstraint.Create(_mainContentView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Top, 1, (float)0),
-				NSLayoutConstraint.Create(_mainContentView, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Trailing, 1, (float)0),
-				NSLayoutConstraint.Create(_mainContentView, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Leading, 1, (float)0),
-				NSLayoutConstraint.Create(_mainContentView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Bottom, 1, (float)0)
+				NSLayoutConstraint.Create(_mainContentView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Top, 1, 0),
+				NSLayoutConstraint.Create(_mainContentView, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Trailing, 1, 0),
+				NSLayoutConstraint.Create(_mainContentView, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Leading, 1, 0),
+				NSLayoutConstraint.Create(_mainContentView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Bottom, 1, 0)
 
 			};
 			// Fills the recent-files submenu once at startup from the shared recent list.
@@ -142,10 +142,10 @@ namespace PhotoEraser.Mac {
 			_homeScreenContentView.TranslatesAutoresizingMaskIntoConstraints = false;
 			_homeScreenViewConstraints = new NSLayoutConstraint[]
 			{
-				NSLayoutConstraint.Create(_homeScreenContentView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Top, 1, (float)0),
-				NSLayoutConstraint.Create(_homeScreenContentView, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Trailing, 1, (float)0),
-				NSLayoutConstraint.Create(_homeScreenContentView, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Leading, 1, (float)0),
-				NSLayoutConstraint.Create(_homeScreenContentView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Bottom, 1, (float)0)
+				NSLayoutConstraint.Create(_homeScreenContentView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Top, 1, 0),
+				NSLayoutConstraint.Create(_homeScreenContentView, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Trailing, 1, 0),
+				NSLayoutConstraint.Create(_homeScreenContentView, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Leading, 1, 0),
+				NSLayoutConstraint.Create(_homeScreenContentView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, ContentView, NSLayoutAttribute.Bottom, 1, 0)
 
 			};
 			// The home screen is added after the editor container, so it sits on top. Screen
@@ -333,11 +333,11 @@ namespace PhotoEraser.Mac {
 			this._mainContentView.AddSubview(this._rightPanelHideShowButton);
 			this._rightPanelHideShowButton.TranslatesAutoresizingMaskIntoConstraints = false;
 
-			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._rightPanelHideShowButton, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Top, 1, (float)0));
-			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._rightPanelHideShowButton, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Bottom, 1, (float)0));
-			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._rightPanelHideShowButton, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Trailing, 1, (float)1));
+			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._rightPanelHideShowButton, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Top, 1, 0));
+			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._rightPanelHideShowButton, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Bottom, 1, 0));
+			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._rightPanelHideShowButton, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Trailing, 1, 1));
 			// Fixed width, so the button keeps its size whatever the window width.
-			this._rightPanelHideShowButton.AddConstraint(NSLayoutConstraint.Create(this._rightPanelHideShowButton, NSLayoutAttribute.Width, NSLayoutRelation.Equal, null, 0, (float)0, (float)PERConstants.sharedObject().HIDE_SHOW_BUTTON_WIDTH));
+			this._rightPanelHideShowButton.AddConstraint(NSLayoutConstraint.Create(this._rightPanelHideShowButton, NSLayoutAttribute.Width, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 0, PERConstants.sharedObject().HIDE_SHOW_BUTTON_WIDTH));
 
 
 		}
@@ -355,12 +355,12 @@ namespace PhotoEraser.Mac {
 			this._rightPanelView.Layer.BorderColor=NSColor.Black.CGColor;
 			this._mainContentView.AddSubview(this._rightPanelView);
 
-			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._rightPanelView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Top, 1, (float)0));
-			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._rightPanelView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Bottom, 1, (float)0));
+			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._rightPanelView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Top, 1, 0));
+			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._rightPanelView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Bottom, 1, 0));
 
 			// Kept in a field because HideShowRightPanel collapses the panel by setting this
 			// constant to 0 and restores it to RIGHT_PANEL_WIDTH.
-			this._rightPanelWidthConstraint = NSLayoutConstraint.Create(this._rightPanelView, NSLayoutAttribute.Width, NSLayoutRelation.Equal, null, 0, (float)0, (float)PERConstants.sharedObject().RIGHT_PANEL_WIDTH);
+			this._rightPanelWidthConstraint = NSLayoutConstraint.Create(this._rightPanelView, NSLayoutAttribute.Width, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 0, PERConstants.sharedObject().RIGHT_PANEL_WIDTH);
 			this._rightPanelView.AddConstraint(this._rightPanelWidthConstraint);
 		}
 
@@ -387,35 +387,30 @@ namespace PhotoEraser.Mac {
 			this._mainContentView.AddSubview(this._bottomPanelHideShowButton);
 			this._bottomPanelHideShowButton.TranslatesAutoresizingMaskIntoConstraints = false;
 
-			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._bottomPanelHideShowButton, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Leading, 1, (float)0));
+			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._bottomPanelHideShowButton, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Leading, 1, 0));
 			// The bottom button ends where the right panel begins, so it shrinks and grows with
 			// that panel's width.
 			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._bottomPanelHideShowButton, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, this._rightPanelView, NSLayoutAttribute.Leading, 1, 1));
-			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._bottomPanelHideShowButton, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Bottom, 1, (float)0));
-			this._bottomPanelHideShowButton.AddConstraint(NSLayoutConstraint.Create(this._bottomPanelHideShowButton, NSLayoutAttribute.Height, NSLayoutRelation.Equal, null, 0, (float)0, (float)PERConstants.sharedObject().HIDE_SHOW_BUTTON_WIDTH));
+			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._bottomPanelHideShowButton, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Bottom, 1, 0));
+			this._bottomPanelHideShowButton.AddConstraint(NSLayoutConstraint.Create(this._bottomPanelHideShowButton, NSLayoutAttribute.Height, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 0, PERConstants.sharedObject().HIDE_SHOW_BUTTON_WIDTH));
 		}
 		void addBottomPanel()
 		{
 			
-			CGRect windowFrame=this._mainContentView.Frame;
 			_bottomPanelViewController=new FileBrowserViewController();
 			this._bottomPanelView=this._bottomPanelViewController.View;
 			// HideShowBottomPanel collapses the panel by setting this constant to 0.
-			this._bottomPanelHeightConstraint = NSLayoutConstraint.Create(this._bottomPanelView, NSLayoutAttribute.Height, NSLayoutRelation.Equal, null, 0, (float)0, (float)PERConstants.sharedObject().BOTTOM_PANEL_HEIGHT);
+			this._bottomPanelHeightConstraint = NSLayoutConstraint.Create(this._bottomPanelView, NSLayoutAttribute.Height, NSLayoutRelation.Equal, null, NSLayoutAttribute.NoAttribute, 0, PERConstants.sharedObject().BOTTOM_PANEL_HEIGHT);
 			this._bottomPanelView.AddConstraint(this._bottomPanelHeightConstraint);
 		}
 
 		void setupZoomControlPanel() {
 			
-			CGRect windowFrame=this._mainContentView.Frame;
-
 			this._bottomBarView=PERBottomBarView.sharedObject();
 		}
 
 		void setupImageProcessingPanel() {
 			
-			CGRect windowFrame=this._mainContentView.Frame;
-
 			this._middleView=PERImageDrawingView.sharedObject();
 		}
 
@@ -424,7 +419,7 @@ namespace PhotoEraser.Mac {
 			this._editorViewController=new PEREditorScreenController();
 			this._mainContentView.AddSubview(this._editorViewController.View);
 			this._editorViewController.View.TranslatesAutoresizingMaskIntoConstraints = false;
-			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._editorViewController.View, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Left, 1, (float)0));
+			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._editorViewController.View, NSLayoutAttribute.Left, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Left, 1, 0));
 			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._editorViewController.View, NSLayoutAttribute.Right, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Right, 1, 0));
 			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._editorViewController.View, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Top, 1, 0));
 			this._mainContentView.AddConstraint(NSLayoutConstraint.Create(this._editorViewController.View, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this._mainContentView, NSLayoutAttribute.Bottom, 1, 0));
@@ -626,8 +621,7 @@ namespace PhotoEraser.Mac {
 			openPanel.AllowedFileTypes=new string[]{"png","jpeg","jpg","gif","tif","tiff","ico","bmp"};
 			var result = openPanel.RunModal ();
 			try {
-				// A response of 1 means the user pressed OK.
-				if (result == 1 && openPanel.Urls != null) {
+				if (result == (int)NSModalResponse.OK && openPanel.Urls != null) {
 					foreach (var url in openPanel.Urls) {
 						//set url and open image
 						SetSelectedImage(url);
@@ -695,7 +689,7 @@ namespace PhotoEraser.Mac {
 					InformativeText = "Empty_Image_Folder_Warning".ForKey(),
 				};
 				noImageAlert.AddButton("Ok".ForKey());
-				var returnResult=	noImageAlert.RunModal();
+				noImageAlert.RunModal();
 				return false;
 			}
 			if (imageURL == null) {
@@ -714,18 +708,18 @@ namespace PhotoEraser.Mac {
 				}
 				// Recent thumbnails use the original URL, while the drawing view, the recent list
 				// and the editor use the validated one.
-				NSUrl url1=ValidateOpenImageURL(imageURL);
+				NSUrl validatedImageURL=ValidateOpenImageURL(imageURL);
 				PreviewHelper.sharedInstance().addRecentThumbWithPath(imageURL.Path);
 
-				PERImageDrawingView.sharedObject().SetImage(url1);
-				PERRecentFileBrowserController.sharedObject().UpdateRecentFilesPaths(url1.Path);
+				PERImageDrawingView.sharedObject().SetImage(validatedImageURL);
+				PERRecentFileBrowserController.sharedObject().UpdateRecentFilesPaths(validatedImageURL.Path);
 				updateOpenRecentFileSubMenu(PERRecentFileBrowserController.sharedObject().RecentFilePathsArray);
 				if (isEditorConfigured) {
 					this._editorViewController.fileBrowserControler.setSelectedFile(
-						Path.GetDirectoryName(url1.Path), url1.Path);
+						Path.GetDirectoryName(validatedImageURL.Path), validatedImageURL.Path);
 				}
 
-				this._editorViewController.OpenImage(url1);
+				this._editorViewController.OpenImage(validatedImageURL);
 				this.RightPanelViewController.ResetSelection();
 				// Stores the URL as chosen, not the validated one.
 				selectedImageURL = imageURL;
