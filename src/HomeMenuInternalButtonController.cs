@@ -85,9 +85,9 @@ namespace PhotoEraser.Mac
 				// Recolours the existing attributed title, so the text set by Title is kept and
 				// only its colour changes with selection.
 				if (button.Cell.State == NSCellStateValue.On) {
-					button.AttributedTitle = (NSAttributedString)constants.colorButtonTitle (button.AttributedTitle, constants.helpButtonPressedColor);
+					button.AttributedTitle = constants.colorButtonTitle (button.AttributedTitle, constants.helpButtonPressedColor);
 				} else {
-					button.AttributedTitle = (NSAttributedString)constants.colorButtonTitle (button.AttributedTitle, NSColor.White);
+					button.AttributedTitle = constants.colorButtonTitle (button.AttributedTitle, NSColor.White);
 				}
 			}
 		}

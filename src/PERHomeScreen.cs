@@ -17,8 +17,7 @@ namespace PhotoEraser.Mac
         NSTrackingArea commSupportBtnTrackingArea;
 
         /// <summary>
-        /// Identifies which bottom pane is showing. MouseExited compares _currentVissibleView
-        /// against 0, so RECENT_FILE_VIEW has to stay the first member, with value 0.
+        /// Identifies which bottom pane is showing.
         /// </summary>
         private enum HOME_SCREEN_VISIBLE_VIEW_OPTIONS
         {
@@ -154,7 +153,7 @@ namespace PhotoEraser.Mac
             }
 
             openTabInProgress = true;
-            var delayTimer = NSTimer.CreateScheduledTimer(TimeSpan.FromSeconds(0.1), a =>
+            NSTimer.CreateScheduledTimer(TimeSpan.FromSeconds(0.1), a =>
             {
                 ((MainWindow)Window).openFile(true);
                 openTabInProgress = false;
@@ -342,7 +341,7 @@ namespace PhotoEraser.Mac
                 commSupportBtn.AttributedTitle = constants.colorButtonTitle(commSupportBtn.AttributedTitle, NSColor.White);
                 commSupportBtn.Image = ImageResource.SharedInstance().COMMUNITY_SUPPORT_WHITE;
             }
-            else if (_currentVissibleView != 0 && theEvent.TrackingArea == recentFileBtnTrackingArea)
+            else if (_currentVissibleView != HOME_SCREEN_VISIBLE_VIEW_OPTIONS.RECENT_FILE_VIEW && theEvent.TrackingArea == recentFileBtnTrackingArea)
             {
                 recentFileBtn.Cell.State = NSCellStateValue.Off;
             }

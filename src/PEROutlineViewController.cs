@@ -89,7 +89,7 @@ namespace PhotoEraser.Mac
 		/// </summary>
 		public void ResetSelection()
 		{
-			HeaderDataSourceTemplate select = null;
+			HeaderDataSourceTemplate selectEraseHeader = null;
 
 			// RowCount is read each pass; collapsing only ever removes child rows below the
 			// current header, so every header is still visited.
@@ -99,17 +99,17 @@ namespace PhotoEraser.Mac
 
 				if (header.headerTitle.Equals(LocalizationExtensions.ForKey("SELECT & ERASE")))
 				{
-					select = header;
+					selectEraseHeader = header;
 				}
 
 				header.isOpen = false;
 				PERRightPanelOutlineView.CollapseItem(header);
 			}
 
-			if (select != null)
+			if (selectEraseHeader != null)
 			{
-				select.isOpen = true;
-				PERRightPanelOutlineView.ExpandItem(select);
+				selectEraseHeader.isOpen = true;
+				PERRightPanelOutlineView.ExpandItem(selectEraseHeader);
 			}
 
 			PERRightPanelOutlineView.ReloadData();
@@ -123,7 +123,7 @@ namespace PhotoEraser.Mac
 		/// </summary>
 		public void CollapseCloningTool()
 		{
-			HeaderDataSourceTemplate select = null;
+			HeaderDataSourceTemplate cloningHeader = null;
 
 			for (nint i = 0; i < PERRightPanelOutlineView.RowCount; i++)
 			{
@@ -133,15 +133,15 @@ namespace PhotoEraser.Mac
 
 				if (header != null && header.headerTitle.Equals(LocalizationExtensions.ForKey("CLONING TOOL")))
 				{
-					select = header;
+					cloningHeader = header;
 					break;
 				}
 			}
 
-			if (select != null)
+			if (cloningHeader != null)
 			{
-				select.isOpen = false;
-				PERRightPanelOutlineView.CollapseItem(select);
+				cloningHeader.isOpen = false;
+				PERRightPanelOutlineView.CollapseItem(cloningHeader);
 
 				// Only cleared when the cloning header was found, so a missing title leaves the
 				// tool unchanged.
@@ -245,7 +245,7 @@ namespace PhotoEraser.Mac
 			/// </summary>
 			public override bool SelectionShouldChange(NSOutlineView outlineView)
 			{
-				bool b = false;
+				bool wasOpen = false;
 				// ClickedRow counts visible rows, so the same number means different headers
 				// depending on which section is open. With select-and-erase open, rows are 0
 				// header, 1 child, 2 crop, 3 cloning; with all closed, rows 0, 1 and 2 are the
@@ -253,18 +253,18 @@ namespace PhotoEraser.Mac
 				switch ((int)outlineView.ClickedRow)
 				{
 					case 0:
-						// b records whether the section was open, so a second click closes it
+						// wasOpen records whether the section was open, so a second click closes it
 						// instead of reopening it.
-						b = outlineView.IsItemExpanded(outlineView.ItemAtRow(0));
+						wasOpen = outlineView.IsItemExpanded(outlineView.ItemAtRow(0));
 
 
 						outlineView.CollapseItem(outlineView.ItemAtRow(0));
 						outlineView.CollapseItem(outlineView.ItemAtRow(1));
 						outlineView.CollapseItem(outlineView.ItemAtRow(2));
-						((HeaderDataSourceTemplate)outlineView.ItemAtRow(0)).isOpen = !b;
+						((HeaderDataSourceTemplate)outlineView.ItemAtRow(0)).isOpen = !wasOpen;
 						((HeaderDataSourceTemplate)outlineView.ItemAtRow(1)).isOpen = false;
 						((HeaderDataSourceTemplate)outlineView.ItemAtRow(2)).isOpen = false;
-						if (!b)
+						if (!wasOpen)
 						{
 							outlineView.ExpandItem(outlineView.ItemAtRow(0));
 						}
@@ -277,15 +277,15 @@ namespace PhotoEraser.Mac
 						if (!outlineView.IsItemExpanded(outlineView.ItemAtRow(0)))
 						{
 							outlineView.CollapseItem(outlineView.ItemAtRow(0));
-							b = outlineView.IsItemExpanded(outlineView.ItemAtRow(1));
+							wasOpen = outlineView.IsItemExpanded(outlineView.ItemAtRow(1));
 
 
 							outlineView.CollapseItem(outlineView.ItemAtRow(1));
 							outlineView.CollapseItem(outlineView.ItemAtRow(2));
-							((HeaderDataSourceTemplate)outlineView.ItemAtRow(1)).isOpen = !b;
+							((HeaderDataSourceTemplate)outlineView.ItemAtRow(1)).isOpen = !wasOpen;
 							((HeaderDataSourceTemplate)outlineView.ItemAtRow(0)).isOpen = false;
 							((HeaderDataSourceTemplate)outlineView.ItemAtRow(2)).isOpen = false;
-							if (!b)
+							if (!wasOpen)
 							{
 								outlineView.ExpandItem(outlineView.ItemAtRow(1));
 							}
@@ -299,15 +299,15 @@ namespace PhotoEraser.Mac
 						if (outlineView.IsItemExpanded(outlineView.ItemAtRow(0)))
 						{
 							outlineView.CollapseItem(outlineView.ItemAtRow(0));
-							b = outlineView.IsItemExpanded(outlineView.ItemAtRow(1));
+							wasOpen = outlineView.IsItemExpanded(outlineView.ItemAtRow(1));
 
 
 							outlineView.CollapseItem(outlineView.ItemAtRow(1));
 							outlineView.CollapseItem(outlineView.ItemAtRow(2));
-							((HeaderDataSourceTemplate)outlineView.ItemAtRow(1)).isOpen = !b;
+							((HeaderDataSourceTemplate)outlineView.ItemAtRow(1)).isOpen = !wasOpen;
 							((HeaderDataSourceTemplate)outlineView.ItemAtRow(0)).isOpen = false;
 							((HeaderDataSourceTemplate)outlineView.ItemAtRow(2)).isOpen = false;
-							if (!b)
+							if (!wasOpen)
 							{
 								outlineView.ExpandItem(outlineView.ItemAtRow(1));
 							}
@@ -316,14 +316,14 @@ namespace PhotoEraser.Mac
 						{
 							outlineView.CollapseItem(outlineView.ItemAtRow(0));
 							outlineView.CollapseItem(outlineView.ItemAtRow(1));
-							b = outlineView.IsItemExpanded(outlineView.ItemAtRow(2)); 
+							wasOpen = outlineView.IsItemExpanded(outlineView.ItemAtRow(2)); 
 
 							
 							outlineView.CollapseItem(outlineView.ItemAtRow(2));
-							((HeaderDataSourceTemplate)outlineView.ItemAtRow(2)).isOpen = !b;
+							((HeaderDataSourceTemplate)outlineView.ItemAtRow(2)).isOpen = !wasOpen;
 							((HeaderDataSourceTemplate)outlineView.ItemAtRow(0)).isOpen = false;
 							((HeaderDataSourceTemplate)outlineView.ItemAtRow(1)).isOpen = false;
-							if (!b)
+							if (!wasOpen)
 							{
 								outlineView.ExpandItem(outlineView.ItemAtRow(2));
 							}
@@ -332,26 +332,26 @@ namespace PhotoEraser.Mac
 					// Row 3 is the cloning header only when another section is open above it; with
 					// everything closed there is no row 3 to click.
 					case 3:
-						bool a = false;
+						bool sectionAboveWasOpen = false;
 						if (outlineView.IsItemExpanded(outlineView.ItemAtRow(0)))
 						{
 							outlineView.CollapseItem(outlineView.ItemAtRow(0));
-							a = true;
+							sectionAboveWasOpen = true;
 						}
 						if (outlineView.IsItemExpanded(outlineView.ItemAtRow(1)))
 						{
 							outlineView.CollapseItem(outlineView.ItemAtRow(1));
-							a = true;
+							sectionAboveWasOpen = true;
 						}
-						if (a == true)
+						if (sectionAboveWasOpen == true)
 						{
-							b = outlineView.IsItemExpanded(outlineView.ItemAtRow(2)); 
+							wasOpen = outlineView.IsItemExpanded(outlineView.ItemAtRow(2)); 
 							
 							outlineView.CollapseItem(outlineView.ItemAtRow(2));
-							((HeaderDataSourceTemplate)outlineView.ItemAtRow(2)).isOpen = !b;
+							((HeaderDataSourceTemplate)outlineView.ItemAtRow(2)).isOpen = !wasOpen;
 							((HeaderDataSourceTemplate)outlineView.ItemAtRow(0)).isOpen = false;
 							((HeaderDataSourceTemplate)outlineView.ItemAtRow(1)).isOpen = false;
-							if (!b)
+							if (!wasOpen)
 							{
 								outlineView.ExpandItem(outlineView.ItemAtRow(2));
 							}
