@@ -212,11 +212,11 @@ public class BookmarkManager
             return true;
         }
 
-        var filePath2 = new NSString(filePath);
+        var filePathNSString = new NSString(filePath);
         var keys = _bookmarkURLs.Keys;
         foreach (NSString key in keys)
         {
-            if (isPathInFolder(filePath2.DeleteLastPathComponent(), key))
+            if (isPathInFolder(filePathNSString.DeleteLastPathComponent(), key))
             {
                 return true;
             }

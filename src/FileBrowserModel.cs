@@ -181,9 +181,9 @@ namespace PhotoEraser.Mac
 
             var transform = new NSAffineTransform ();
             transform.RotateByDegrees (degrees);
-            var t = new NSAffineTransform ();
-            t.Translate (newSize.Width/2, newSize.Height/2);
-            transform.AppendTransform (t);
+            var translate = new NSAffineTransform ();
+            translate.Translate (newSize.Width/2, newSize.Height/2);
+            transform.AppendTransform (translate);
             var retVal = new NSImage (newSize);
             retVal.LockFocus ();
             transform.Concat ();
@@ -253,8 +253,7 @@ namespace PhotoEraser.Mac
                     }
                     bitmap.DrawImage (new CGRect (x, y, w, h), nsImg.CGImage);
 
-                    var newImg = new NSImage (bitmap.ToImage (), new CGSize (dim, dim));
-                    return newImg;
+                    return new NSImage (bitmap.ToImage (), new CGSize (dim, dim));
                 } catch (Exception e) {
                     return NSWorkspace.SharedWorkspace.IconForFile (_fileName);
                 }
@@ -268,35 +267,34 @@ namespace PhotoEraser.Mac
         public string filePath{ get{ return (new NSString ("file://" + _fileName)).CreateStringByAddingPercentEscapes (NSStringEncoding.UTF8).ToString (); } }
         [Export("imageToolTip")]
         public NSAttributedString imageToolTip{ get{
-                var tmpStr = new NSMutableAttributedString ();
+                var toolTip = new NSMutableAttributedString ();
                 try {
                     // The icon is read first for its side effect: it fills the cache entry that
                     // the next line reads. On a failed decode there is no entry, the dictionary is
                     // null, and the catch returns an empty tooltip.
-                    var tmpImg = icon;
+                    _ = icon;
                     var dictionary = _cache.ObjectForKey (new NSString (_fileName)) as NSDictionary;
                     var dimensions = dictionary.ObjectForKey (new NSString ("dimensionsString")) as NSString;
                     var filesize = dictionary.ObjectForKey (new NSString ("sizeString")) as NSString;
                     var black = NSColor.Black;
                     int fontsize = 11;
 
-                    tmpStr.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("Folder: ".ForKey (), fontsize, black, NSTextAlignment.Left, "HelveticaNeue-Bold"));
-                    tmpStr.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite (Path.GetDirectoryName (_fileName) + "\n", fontsize, black, NSTextAlignment.Left, "HelveticaNeue"));
-                    tmpStr.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("Format: ".ForKey (), fontsize, black, NSTextAlignment.Left, "HelveticaNeue-Bold"));
+                    toolTip.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("Folder: ".ForKey (), fontsize, black, NSTextAlignment.Left, "HelveticaNeue-Bold"));
+                    toolTip.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite (Path.GetDirectoryName (_fileName) + "\n", fontsize, black, NSTextAlignment.Left, "HelveticaNeue"));
+                    toolTip.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("Format: ".ForKey (), fontsize, black, NSTextAlignment.Left, "HelveticaNeue-Bold"));
                     // Remove(0, 1) drops the leading dot; a path without an extension throws here
                     // and also ends in the empty tooltip.
-                    tmpStr.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite (Path.GetExtension (_fileName).Remove (0, 1).ToUpper () + " image\n", fontsize, black, NSTextAlignment.Left, "HelveticaNeue"));
-                    tmpStr.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("Dimensions: ".ForKey (), fontsize, black, NSTextAlignment.Left, "HelveticaNeue-Bold"));
-                    tmpStr.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ((string)dimensions, fontsize, black, NSTextAlignment.Left, "HelveticaNeue"));
-                    tmpStr.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("File Size: ".ForKey (), fontsize, black, NSTextAlignment.Left, "HelveticaNeue-Bold"));
-                    tmpStr.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ((string)filesize, fontsize, black, NSTextAlignment.Left, "HelveticaNeue"));
+                    toolTip.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite (Path.GetExtension (_fileName).Remove (0, 1).ToUpper () + " image\n", fontsize, black, NSTextAlignment.Left, "HelveticaNeue"));
+                    toolTip.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("Dimensions: ".ForKey (), fontsize, black, NSTextAlignment.Left, "HelveticaNeue-Bold"));
+                    toolTip.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite (dimensions, fontsize, black, NSTextAlignment.Left, "HelveticaNeue"));
+                    toolTip.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("File Size: ".ForKey (), fontsize, black, NSTextAlignment.Left, "HelveticaNeue-Bold"));
+                    toolTip.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite (filesize, fontsize, black, NSTextAlignment.Left, "HelveticaNeue"));
                 } catch (Exception e) {
                     Console.WriteLine("Exception: {0}", e.Message);
-                    tmpStr = null;
-                    tmpStr = new NSMutableAttributedString ();
+                    toolTip = new NSMutableAttributedString ();
                 }
                 // The tooltip is rebuilt on every read; the field only holds the last result.
-                _imageToolTip = tmpStr;
+                _imageToolTip = toolTip;
                 return _imageToolTip;
                 }}
         [Export("selected")]

@@ -169,13 +169,13 @@ namespace PhotoEraser.Mac
 		{
 			var menuItem = new NSMenuItem (filePath);
 			menuItem.Activated += (object menuSender, EventArgs menuArgs) => {
-				var menu = (NSMenuItem)menuSender;
-				showFilesForPath (menu.Title);
+				var clickedItem = (NSMenuItem)menuSender;
+				showFilesForPath (clickedItem.Title);
 			};
 			favoriteListButton.Menu.AddItem (menuItem);
 		}
 
-		void updateButtons (string fileName)
+		void updateButtons (string folderPath)
 		{
 			// The last back-list entry is the current folder, so back is enabled only when at
 			// least one earlier entry exists.
@@ -192,7 +192,7 @@ namespace PhotoEraser.Mac
 			}
 
 			// "/" has no parent, so the up button is disabled there.
-			if (fileName == @"/") {
+			if (folderPath == @"/") {
 				fileUpButton.Enabled = false;
 			} else {
 				fileUpButton.Enabled = true;
@@ -209,8 +209,8 @@ namespace PhotoEraser.Mac
 			} else {
 				// Removes the menu item whose title matches the path, which relies on the titles
 				// set in addPathToFavoriteList.
-				var menu = favoriteListButton.Menu.ItemWithTitle (pathLabel.StringValue);
-				favoriteListButton.Menu.RemoveItem (menu);
+				var menuItem = favoriteListButton.Menu.ItemWithTitle (pathLabel.StringValue);
+				favoriteListButton.Menu.RemoveItem (menuItem);
 				PERSettings.SharedInstance.removeFavoritePath (pathLabel.StringValue);
 			}
 		}
@@ -218,8 +218,7 @@ namespace PhotoEraser.Mac
 
 		void fileRefreshPressed (object sender, EventArgs e)
 		{
-			var filePath =  pathLabel.StringValue;
-			showFilesForPath (filePath);
+			showFilesForPath (pathLabel.StringValue);
 		}
 
 		void fileBackPressed (object sender, EventArgs e)
@@ -263,7 +262,7 @@ namespace PhotoEraser.Mac
 			}
 		}
 
-		public void fileOpenPressed (object sender, EventArgs objE)
+		public void fileOpenPressed (object sender, EventArgs e)
 		{
 			if (PERConstants.sharedObject ().macAppStore) {
 				((MainWindow)View.Window).openFile (false);
