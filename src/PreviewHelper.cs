@@ -4,7 +4,6 @@ using Foundation;
 using AppKit;
 using ImageIO;
 using CoreGraphics;
-using Foundation;
 
 namespace PhotoEraser.Mac
 {
@@ -27,8 +26,8 @@ namespace PhotoEraser.Mac
 			                                              NSSearchPathDomain.User);
 			// The first user Application Support URL is used; the bundle identifier keeps this
 			// app's files in their own folder.
-			var documentsDirectory = new NSString(paths[0].Path);
-			var imageDirForApp = documentsDirectory.AppendPathComponent(bundleID);
+			var appSupportDirectory = new NSString(paths[0].Path);
+			var imageDirForApp = appSupportDirectory.AppendPathComponent(bundleID);
 			if (!NSFileManager.DefaultManager.FileExists(imageDirForApp))
 			{
 				// Intermediate directories are created too, so the nested Thumbs/Recent path can
@@ -140,12 +139,11 @@ namespace PhotoEraser.Mac
 			var fileId = new NSMutableString();
 			// The thumbnail name joins every path component with dots, so "/a/b.png" becomes
 			// "a.b.png.jpg", unique per source path inside one flat folder.
-			foreach (var path in fileNSString.PathComponents)
+			foreach (var component in fileNSString.PathComponents)
 			{
-				var component = (NSString)path;
-				if (component.ToString() != "/")
+				if (component != "/")
 				{
-					fileId.Append(new NSString(component.ToString() + "."));	
+					fileId.Append(new NSString(component + "."));	
 				}
 			}
 			fileId.Append(new NSString("jpg"));
@@ -249,8 +247,8 @@ namespace PhotoEraser.Mac
 				var thumbDict = recentDict.ObjectForKey(path) as NSDictionary;
 				if (thumbDict != null)
 				{
-					var tp = thumbDict.ObjectForKey(new NSString("thumbPath")) as NSString;
-					if (thumbPathString == tp.ToString())
+					var thumbPath = thumbDict.ObjectForKey(new NSString("thumbPath")) as NSString;
+					if (thumbPathString == thumbPath.ToString())
 					{
 						return path.ToString();
 					}
@@ -330,8 +328,8 @@ namespace PhotoEraser.Mac
 		{
 			NSAffineTransform transform = new NSAffineTransform();
 			CGSize size = image.Size;
-			CGAffineTransform affineTransform1 = new CGAffineTransform((nfloat)(-1), 0, 0, 1, size.Width, 0);
-			CGAffineTransform affineTransform2 = new CGAffineTransform(1, 0, 0, (nfloat)(-1), 0, size.Height);
+			CGAffineTransform affineTransform1 = new CGAffineTransform(-1, 0, 0, 1, size.Width, 0);
+			CGAffineTransform affineTransform2 = new CGAffineTransform(1, 0, 0, -1, 0, size.Height);
 
 			NSImage imageCopy = new NSImage(size);
 			imageCopy.LockFocus();
@@ -375,17 +373,17 @@ namespace PhotoEraser.Mac
 					break;
 			}
 
-			NSAffineTransform t = new NSAffineTransform();
-			t.RotateByDegrees(degrees);
+			NSAffineTransform transform = new NSAffineTransform();
+			transform.RotateByDegrees(degrees);
 
 			NSAffineTransform translate = new NSAffineTransform();
 			// Rotation is about the canvas center, and the image is drawn centered on the origin.
 			translate.Translate(newSize.Width / 2, newSize.Height / 2);
-			t.AppendTransform(translate);
+			transform.AppendTransform(translate);
 
 			NSImage rotatedImage = new NSImage(newSize);
 			rotatedImage.LockFocus();
-			t.Concat();
+			transform.Concat();
 		
 			var imageRect = new CGRect(new CGPoint(0, 0), new CGSize(originalSize.Width, originalSize.Height));
 			var point = new CGPoint(-originalSize.Width / 2, -originalSize.Height / 2);

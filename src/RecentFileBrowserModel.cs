@@ -64,12 +64,12 @@ namespace PhotoEraser.Mac
 					}
 
 
-					var r = _cache.ObjectForKey(new NSString(_fileName));
+					var cachedEntry = _cache.ObjectForKey(new NSString(_fileName));
 
 
-					if(r!=null)
+					if(cachedEntry!=null)
 					{						
-						return (NSImage)r.ValueForKey(new NSString("thumbImage"));						
+						return (NSImage)cachedEntry.ValueForKey(new NSString("thumbImage"));						
 					}
 					else
 					{
@@ -104,7 +104,6 @@ namespace PhotoEraser.Mac
 
 					var bitmap = CGBitmapContextExtensions.CreateRgbaBitmapContext(smallSide, smallSide);
 
-					var frame = sourceImage;
 					var baseWidth = smallSide;
 					var baseHeight = smallSide;
 
@@ -114,19 +113,19 @@ namespace PhotoEraser.Mac
 					nfloat top;
 					nfloat left;
 
-					if (frame.Size.Width > frame.Size.Height)
+					if (sourceImage.Size.Width > sourceImage.Size.Height)
 					{
 						height = baseHeight;
 						top = 0;
-						width = (nfloat) baseWidth * frame.Size.Width / frame.Size.Height;
-						left = ((nfloat) baseWidth - width) / 2;
+						width = baseWidth * sourceImage.Size.Width / sourceImage.Size.Height;
+						left = (baseWidth - width) / 2;
 					}
-					else if (frame.Size.Width < frame.Size.Height)
+					else if (sourceImage.Size.Width < sourceImage.Size.Height)
 					{
 						width = baseWidth;
 						left = 0;
-						height = (nfloat) baseHeight * frame.Size.Height / frame.Size.Width;
-						top = ((nfloat) baseHeight - height) / 2;
+						height = baseHeight * sourceImage.Size.Height / sourceImage.Size.Width;
+						top = (baseHeight - height) / 2;
 					}
 					else
 					{
@@ -135,10 +134,10 @@ namespace PhotoEraser.Mac
 						width = baseWidth;
 						height = baseHeight;
 					}
-					context.DrawImage(new CGRect(left, top, width, height), frame.CGImage);
+					context.DrawImage(new CGRect(left, top, width, height), sourceImage.CGImage);
 
 
-					return new NSImage(bitmap.ToImage(), new CGSize((float)smallSide, (float)smallSide));
+					return new NSImage(bitmap.ToImage(), new CGSize(smallSide, smallSide));
 				
 				}
 				catch(Exception e){
@@ -161,7 +160,7 @@ namespace PhotoEraser.Mac
 				try
 				{
 					// Reading icon first fills the cache entry used below.
-					var i = icon;
+					_ = icon;
 
 					var currentDict = (NSDictionary)_cache.ObjectForKey(new NSString(_fileName));
 
@@ -180,13 +179,12 @@ namespace PhotoEraser.Mac
 					// Extension without its dot, upper-cased; empty for a path with no extension.
 					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite (System.IO.Path.GetExtension(originalPath).TrimStart('.').ToUpper() + " image\n", fontSize, color, NSTextAlignment.Left, "HelveticaNeue"));
 					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("Dimensions: ".ForKey (), fontSize, color, NSTextAlignment.Left, "HelveticaNeue-Bold"));
-					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ((string)dimensionString, fontSize, color, NSTextAlignment.Left, "HelveticaNeue"));
+					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite (dimensionString, fontSize, color, NSTextAlignment.Left, "HelveticaNeue"));
 					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ("File Size: ".ForKey (), fontSize, color, NSTextAlignment.Left, "HelveticaNeue-Bold"));
-					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite ((string)sizeString, fontSize, color, NSTextAlignment.Left, "HelveticaNeue"));
+					tipString.Append (PERConstants.sharedObject ().getAttrStringButtonTitleWhite (sizeString, fontSize, color, NSTextAlignment.Left, "HelveticaNeue"));
 				}
 				catch(Exception e){
 					Console.WriteLine("Exception: {0}",e.Message);
-					tipString =  null;
 					tipString =  new NSMutableAttributedString ();
 				}
 
