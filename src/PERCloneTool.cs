@@ -240,13 +240,13 @@ namespace PhotoEraser.Mac
                 var image = new NSImage(cursorSize);
                 image.LockFocus();
 
-                var imageOrigin = new CGRect(stokePoint.X - featheredSize.Width / 2, stokePoint.Y - featheredSize.Height / 2, featheredSize.Width, featheredSize.Height);
+                var featheredRect = new CGRect(stokePoint.X - featheredSize.Width / 2, stokePoint.Y - featheredSize.Height / 2, featheredSize.Width, featheredSize.Height);
                 var strokeRect = new CGRect(stokePoint.X - strokeSize.Width / 2, stokePoint.Y - strokeSize.Height / 2, strokeSize.Width, strokeSize.Height);
 
                 // Paint the source image
                 if (_cloneMouseDownOrigin == CGPoint.Empty)
                 {
-                    var origin = new CGPoint(imageOrigin.X, imageOrigin.Y);
+                    var origin = new CGPoint(featheredRect.X, featheredRect.Y);
                     var sourceImage = new NSImage(SourceCursorImage().CGImage, featheredSize);
                     var sourceRect = CGRect.FromLTRB(0, 0, featheredSize.Width, featheredSize.Height);
                     sourceImage.Draw(origin, sourceRect, NSCompositingOperation.Copy, 1.0f);
@@ -349,10 +349,9 @@ namespace PhotoEraser.Mac
             var gradient = new CGGradient (CGColorSpace.CreateDeviceRGB(), colors, locations);
 
             var center = new CGPoint (targetRect.GetMidX(), targetRect.GetMidY());
-            var startCenter = center;
             // Integer division before the cast, so a brush of 41 gives radius 20.
             var radius = (nfloat)(BrushSize / 2);
-            var deltaRadius = radius * (nfloat)Feather / 100;
+            var deltaRadius = radius * Feather / 100;
             var innerRadius = radius - deltaRadius;
             // Radius 20 with feather 50 gives inner 10 and outer 30.001; the small addition keeps
             // outer above inner when feather is 0.
@@ -362,7 +361,7 @@ namespace PhotoEraser.Mac
             context.Clip ();
             // DrawsBeforeStartLocation fills the centre inside the inner radius with the opaque
             // start colour.
-            context.DrawRadialGradient (gradient, center, innerRadius, startCenter, outerRadius, CGGradientDrawingOptions.DrawsBeforeStartLocation);
+            context.DrawRadialGradient (gradient, center, innerRadius, center, outerRadius, CGGradientDrawingOptions.DrawsBeforeStartLocation);
 
             return context.ToImage ();
 

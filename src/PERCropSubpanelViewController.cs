@@ -82,7 +82,6 @@ namespace PhotoEraser.Mac
 
             FormatMenu.Activated += OnFormatSelected;
             FormatMenu.RemoveAllItems();
-            FormatMenu.RemoveAllItems();
             // Must be filled before the switches or the model handler run, since every later path
             // selects by title or index in this list.
             FormatMenu.AddItems(FormatItemsForOrientation(CropOrientation));
