@@ -79,19 +79,19 @@ namespace PhotoEraser.Mac {
         }
         private void DrawImage() {
             if (Image != null) {
-                using (var t = new NSAffineTransform()) {
+                using (var transform = new NSAffineTransform()) {
                     var currentCanvas = NSGraphicsContext.CurrentContext;
                     currentCanvas.SaveGraphicsState();
                     // Builds the same rotation only to measure the rotated bounding box; the
                     // drawing itself uses RotateByDegrees below.
-                    var transformat = CGAffineTransform.MakeRotation(Angle/180f*3.14f);
-                    var newBounds = transformat.TransformRect(Bounds);
+                    var rotation = CGAffineTransform.MakeRotation(Angle/180f*3.14f);
+                    var newBounds = rotation.TransformRect(Bounds);
                  
                 
                     // Shrinks the draw rectangle so its rotation stays inside Bounds, e.g. a
                     // 200x100 view turned 90 degrees has a 100x200 box, giving min(2, 0.5) = 0.5.
-                    var scaleFactor = Math.Min((double) (Bounds.Width / newBounds.Width),
-                        (double) (Bounds.Height / newBounds.Height));
+                    var scaleFactor = Math.Min(Bounds.Width / newBounds.Width,
+                        Bounds.Height / newBounds.Height);
                     // Centres the shrunk rectangle: with scale 0.5 on 200x100 it becomes 100x50 at
                     // (50, 25).
                     var zoomedTransformatedRect = new CGRect(Bounds.Width * (1 - scaleFactor)/2,
@@ -99,11 +99,11 @@ namespace PhotoEraser.Mac {
 
                     // Translate to the centre, rotate, translate back, so the rotation pivots on
                     // the view centre rather than the origin.
-                    t.Translate((nfloat) Bounds.GetMidX(), (nfloat) Bounds.GetMidY());
-                    t.RotateByDegrees(-Angle);
+                    transform.Translate(Bounds.GetMidX(), Bounds.GetMidY());
+                    transform.RotateByDegrees(-Angle);
                   
-                    t.Translate((nfloat) (-Bounds.GetMidX()), (nfloat) (-Bounds.GetMidY()));
-                    t.Concat();
+                    transform.Translate(-Bounds.GetMidX(), -Bounds.GetMidY());
+                    transform.Concat();
                     Image.Draw(zoomedTransformatedRect);
                     // Restores the state saved above so the concatenated transform does not leak
                     // into later drawing in this context.
@@ -233,22 +233,22 @@ namespace PhotoEraser.Mac {
             var imageHeight = imageSize.Height;
         
 
-            nfloat k = 1;
+            nfloat heightRatio = 1;
 
             if (MinDisplaySize.Height > imageHeight || MinDisplaySize.Width > imageWidth)
             {
-                k = MinDisplaySize.Height / imageHeight;
+                heightRatio = MinDisplaySize.Height / imageHeight;
                 // E.g. a 220x100 image with minimum 440x250 gives max(2, 2.5) = 2.5, so both sides
                 // reach the minimum.
-                return (float) Math.Max((double) MinDisplaySize.Width / (double) imageWidth, k);
+                return (float) Math.Max((double) MinDisplaySize.Width / (double) imageWidth, heightRatio);
 
             }
             else
             {
-                k = parentHeight / imageHeight;
+                heightRatio = parentHeight / imageHeight;
                 // E.g. an 800x600 parent and a 1600x900 image give min(0.5, 0.667) = 0.5, so the
                 // whole image fits.
-                return (float)Math.Min((double) parentWidth / (double) imageWidth, k);
+                return (float)Math.Min((double) parentWidth / (double) imageWidth, heightRatio);
 
 
             }

@@ -108,13 +108,13 @@ namespace PhotoEraser.Mac
 
         private void setButtonTextColor(NSButton button, NSString title, NSColor color)
         {
-            var textAlignment = new NSMutableParagraphStyle();
-            textAlignment.Alignment = NSTextAlignment.Left;
+            var paragraphStyle = new NSMutableParagraphStyle();
+            paragraphStyle.Alignment = NSTextAlignment.Left;
             NSDictionary attrDict = new NSDictionary(
                                         NSStringAttributeKey.ForegroundColor, 
                                         color,
                                         NSStringAttributeKey.ParagraphStyle,
-                                        textAlignment,
+                                        paragraphStyle,
                                         NSStringAttributeKey.UnderlineColor,
                                         color,
                                         NSStringAttributeKey.UnderlineStyle,

@@ -121,7 +121,7 @@ namespace PhotoEraser.Mac
 
 		public void showAllRecentFiles() {
 			NSFileManager fileManager = new NSFileManager ();
-			NSMutableArray array = new NSMutableArray ();
+			NSMutableArray recentFileModels = new NSMutableArray ();
 			NSMutableArray recentFilesToBeDeleted = new NSMutableArray ();
 			// Entries without a thumbnail record are collected and removed after the loop so the
 			// index stays valid while iterating.
@@ -134,7 +134,7 @@ namespace PhotoEraser.Mac
 				}
 				NSString thumbPath = (NSString)dict.ObjectForKey (new NSString ("thumbPath"));
 
-				array.Add (new RecentFileBrowserModel (thumbPath.ToString ()));
+				recentFileModels.Add (new RecentFileBrowserModel (thumbPath.ToString ()));
 			}
 
 			for (nuint i = 0; i < recentFilesToBeDeleted.Count; i++) {
@@ -150,7 +150,7 @@ namespace PhotoEraser.Mac
 			}
 
 
-			View.recentFileArrayController.Content = array;
+			View.recentFileArrayController.Content = recentFileModels;
 
 
 			View.recentFilesCollectionView.NeedsDisplay = true;

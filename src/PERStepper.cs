@@ -15,7 +15,7 @@ namespace PhotoEraser.Mac
 	{
 		#region Variables
 		private PERStepperInternalController _internalStepperController;
-		private PERStepperInternal _v;
+		private PERStepperInternal _internalStepperView;
 	    #endregion
 		#region Constructors
 		
@@ -48,16 +48,16 @@ namespace PhotoEraser.Mac
 		void Initialize ()
 		{
 			_internalStepperController = new PERStepperInternalController ();
-			_v = _internalStepperController.View;
+			_internalStepperView = _internalStepperController.View;
 			
-			AddSubview (_v);
+			AddSubview (_internalStepperView);
 			
-			_v.TranslatesAutoresizingMaskIntoConstraints = false;
+			_internalStepperView.TranslatesAutoresizingMaskIntoConstraints = false;
 			AddConstraints (new []{
-				NSLayoutConstraint.Create (_v, NSLayoutAttribute.Top , NSLayoutRelation.Equal, this, NSLayoutAttribute.Top , NSLayoutConstraint.DefaultMultiplier, 0),
-				NSLayoutConstraint.Create (_v, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, this, NSLayoutAttribute.Trailing, NSLayoutConstraint.DefaultMultiplier, 0),
-				NSLayoutConstraint.Create (_v, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, this, NSLayoutAttribute.Leading, NSLayoutConstraint.DefaultMultiplier, 0),
-				NSLayoutConstraint.Create (_v, NSLayoutAttribute.Bottom  , NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom  , NSLayoutConstraint.DefaultMultiplier, 0),
+				NSLayoutConstraint.Create (_internalStepperView, NSLayoutAttribute.Top , NSLayoutRelation.Equal, this, NSLayoutAttribute.Top , NSLayoutConstraint.DefaultMultiplier, 0),
+				NSLayoutConstraint.Create (_internalStepperView, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, this, NSLayoutAttribute.Trailing, NSLayoutConstraint.DefaultMultiplier, 0),
+				NSLayoutConstraint.Create (_internalStepperView, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, this, NSLayoutAttribute.Leading, NSLayoutConstraint.DefaultMultiplier, 0),
+				NSLayoutConstraint.Create (_internalStepperView, NSLayoutAttribute.Bottom  , NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom  , NSLayoutConstraint.DefaultMultiplier, 0),
 			});
 
 			// Events are re-raised with this view as sender, so subscribers see the wrapper rather

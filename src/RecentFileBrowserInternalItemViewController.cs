@@ -151,9 +151,7 @@ namespace PhotoEraser.Mac
 
 				// Expanded shows 150 points of file info, collapsed 68; only the height constraint
 				// changes, with no animation.
-				var newHeightC = value == true ? expandedHeightConst : collapsedHeightConst;
-
-				fileInfoHeight.Constant = newHeightC;
+				fileInfoHeight.Constant = value == true ? expandedHeightConst : collapsedHeightConst;
 			}
 		}
 

@@ -14,7 +14,7 @@ namespace PhotoEraser.Mac
     {
 		
 		RecentFileBrowserInternalItemViewController _internalViewController;
-		RecentFileBrowserInternalItemView _v;
+		RecentFileBrowserInternalItemView _internalView;
 		string _fileName;
 		NSAttributedString _fileInfo;
 		NSImage _icon;
@@ -47,18 +47,18 @@ namespace PhotoEraser.Mac
 			// Each instance loads its own copy of the internal nib and keeps the controller alive
 			// alongside it.
 			_internalViewController = new RecentFileBrowserInternalItemViewController ();
-			_v = _internalViewController.View;
+			_internalView = _internalViewController.View;
 
-			AddSubview (_v);
+			AddSubview (_internalView);
 
 			// Autoresizing constraints are turned off so the four edge constraints below alone pin
 			// the child to this view's edges.
-			_v.TranslatesAutoresizingMaskIntoConstraints = false;
+			_internalView.TranslatesAutoresizingMaskIntoConstraints = false;
 			AddConstraints (new []{
-				NSLayoutConstraint.Create (_v, NSLayoutAttribute.Top , NSLayoutRelation.Equal, this, NSLayoutAttribute.Top , NSLayoutConstraint.DefaultMultiplier, 0),
-				NSLayoutConstraint.Create (_v, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, this, NSLayoutAttribute.Trailing, NSLayoutConstraint.DefaultMultiplier, 0),
-				NSLayoutConstraint.Create (_v, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, this, NSLayoutAttribute.Leading, NSLayoutConstraint.DefaultMultiplier, 0),
-				NSLayoutConstraint.Create (_v, NSLayoutAttribute.Bottom  , NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom  , NSLayoutConstraint.DefaultMultiplier, 0),
+				NSLayoutConstraint.Create (_internalView, NSLayoutAttribute.Top , NSLayoutRelation.Equal, this, NSLayoutAttribute.Top , NSLayoutConstraint.DefaultMultiplier, 0),
+				NSLayoutConstraint.Create (_internalView, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, this, NSLayoutAttribute.Trailing, NSLayoutConstraint.DefaultMultiplier, 0),
+				NSLayoutConstraint.Create (_internalView, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, this, NSLayoutAttribute.Leading, NSLayoutConstraint.DefaultMultiplier, 0),
+				NSLayoutConstraint.Create (_internalView, NSLayoutAttribute.Bottom  , NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom  , NSLayoutConstraint.DefaultMultiplier, 0),
 			});
 
 			_internalViewController.BackgroundColor = PERConstants.sharedObject ().HOME_SCREEN_RECENT_ITEM_BACKGROUND_COLOR;
