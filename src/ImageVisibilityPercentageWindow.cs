@@ -18,7 +18,7 @@ namespace PhotoEraser.Mac
         /// string close the slider panel, so renaming it breaks that link.
         /// </summary>
         public static string kCloseImageSliderPanelNotification = @"CloseImageSliderPanelNotification";
-        private PERImageDrawingView objects;
+        private PERImageDrawingView drawingView;
 		private PERZoomControlView zoomview;
 		private PERConstants constants;
 		public static float lastUpdatedSliderValue;
@@ -43,9 +43,9 @@ namespace PhotoEraser.Mac
 			base.AwakeFromNib ();
 			// The preview is built from the shared drawing view's current image, so it reflects
 			// whatever image is loaded when the window is loaded from the XIB.
-			objects = PERImageDrawingView.sharedObject ();
+			drawingView = PERImageDrawingView.sharedObject ();
 			constants = PERConstants.sharedObject ();
-			var image = objects.Image;
+			var image = drawingView.Image;
 			// With no image loaded, zoomview stays null and the slider is left unset; sliderMoved
 			// then has no view to update and does nothing.
 			if (image != null) {

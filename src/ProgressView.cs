@@ -48,11 +48,11 @@ public class ProgressView : NSView
 
         if (PERConstants.sharedObject().brand == PERConstants.Brand.WS)
         {
-            _progressLayer.BackgroundColor = NSColor.FromRgba((nfloat)0.96862745f, (nfloat)0.5882353f, (nfloat)0.11764706f, (nfloat)1.0f).CGColor;
+            _progressLayer.BackgroundColor = NSColor.FromRgba(0.96862745f, 0.5882353f, 0.11764706f, 1.0f).CGColor;
         }
         else
         {
-            _progressLayer.BackgroundColor = NSColor.FromRgba((nfloat)0.3373f, (nfloat)0.6157f, (nfloat)0.898f, (nfloat)1.0f).CGColor;
+            _progressLayer.BackgroundColor = NSColor.FromRgba(0.3373f, 0.6157f, 0.898f, 1.0f).CGColor;
         }
     }
     #endregion
@@ -61,13 +61,13 @@ public class ProgressView : NSView
     public override void AwakeFromNib()
     {
         base.AwakeFromNib();
-        _progressLayer.Frame = new CGRect((nfloat)0f, (nfloat)0f, (nfloat)0f, Frame.Size.Height);
+        _progressLayer.Frame = new CGRect(0f, 0f, 0f, Frame.Size.Height);
         Layer.AddSublayer(this._progressLayer);
     }
 
     public override void DrawRect(CGRect dirtyRect)
     {
-        _progressLayer.Frame = new CGRect((nfloat)0f, (nfloat)0f, (nfloat)(Frame.Size.Width * (_progress / 100f)), Frame.Size.Height);
+        _progressLayer.Frame = new CGRect(0f, 0f, Frame.Size.Width * (_progress / 100f), Frame.Size.Height);
         base.DrawRect(dirtyRect);
     }
     #endregion
