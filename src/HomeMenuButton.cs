@@ -28,16 +28,16 @@ namespace PhotoEraser.Mac
 		void Initialize()
 		{
 			_internalButtonController = new HomeMenuInternalButtonController();
-			var v = _internalButtonController.View;
+			var internalView = _internalButtonController.View;
 
-			AddSubview(v);
+			AddSubview(internalView);
 
-			v.TranslatesAutoresizingMaskIntoConstraints = false;
+			internalView.TranslatesAutoresizingMaskIntoConstraints = false;
 			AddConstraints(new[] {
-				NSLayoutConstraint.Create(v, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, NSLayoutConstraint.DefaultMultiplier, 0),
-				NSLayoutConstraint.Create(v, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, this, NSLayoutAttribute.Trailing, NSLayoutConstraint.DefaultMultiplier, 0),
-				NSLayoutConstraint.Create(v, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, this, NSLayoutAttribute.Leading, NSLayoutConstraint.DefaultMultiplier, 0),
-				NSLayoutConstraint.Create(v, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, NSLayoutConstraint.DefaultMultiplier, 0),
+				NSLayoutConstraint.Create(internalView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, this, NSLayoutAttribute.Top, NSLayoutConstraint.DefaultMultiplier, 0),
+				NSLayoutConstraint.Create(internalView, NSLayoutAttribute.Trailing, NSLayoutRelation.Equal, this, NSLayoutAttribute.Trailing, NSLayoutConstraint.DefaultMultiplier, 0),
+				NSLayoutConstraint.Create(internalView, NSLayoutAttribute.Leading, NSLayoutRelation.Equal, this, NSLayoutAttribute.Leading, NSLayoutConstraint.DefaultMultiplier, 0),
+				NSLayoutConstraint.Create(internalView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, this, NSLayoutAttribute.Bottom, NSLayoutConstraint.DefaultMultiplier, 0),
 			});
 
 			// Re-raised with this view as sender, so subscribers see the wrapper.

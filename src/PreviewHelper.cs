@@ -328,13 +328,13 @@ namespace PhotoEraser.Mac
 		{
 			NSAffineTransform transform = new NSAffineTransform();
 			CGSize size = image.Size;
-			CGAffineTransform affineTransform1 = new CGAffineTransform(-1, 0, 0, 1, size.Width, 0);
-			CGAffineTransform affineTransform2 = new CGAffineTransform(1, 0, 0, -1, 0, size.Height);
+			CGAffineTransform horizontalFlip = new CGAffineTransform(-1, 0, 0, 1, size.Width, 0);
+			CGAffineTransform verticalFlip = new CGAffineTransform(1, 0, 0, -1, 0, size.Height);
 
 			NSImage imageCopy = new NSImage(size);
 			imageCopy.LockFocus();
 
-			transform.TransformStruct = horizontally ? affineTransform1 : affineTransform2;
+			transform.TransformStruct = horizontally ? horizontalFlip : verticalFlip;
 			transform.Concat();
 	
 			image.Draw(new CGPoint(0, 0), new CGRect(0, 0, size.Width, size.Height), NSCompositingOperation.Copy, (nfloat)1.0);
